@@ -1,0 +1,282 @@
+using System;
+using Prism.Mvvm;
+using Thorlabs.Device.Plugin.Common;
+
+namespace Thorlabs.Device.Plugin.Model
+{
+    /// <summary>
+    /// View model that mirrors device settings. Setters write to the device before updating the
+    /// field. A failed write throws first, so the field and the UI keep the old value.
+    /// </summary>
+    public class LCCModel : BindableBase
+    {
+        private LCCDataService _dataService;
+
+        private double _v1 = 0;
+        private double _v2 = 0;
+        private double _freq = 0;
+        public bool ZoomChange = false;
+
+        private bool _isEnableOutput = false;
+        private bool _isExitInput = false;
+        private LCCOutputMode _lccMode = LCCOutputMode.Modulation;
+
+        public LCCModel(LCCDataService dataService)
+        {
+            _dataService = dataService;
+        }
+
+        /// <summary>
+        /// Writes the backing fields directly so the setters do not send the readings back to the
+        /// device. LCCMode is not read here; it stays Modulation until UpdateStatus runs.
+        /// </summary>
+        internal void Init()
+        {
+            _v1 = _dataService.GetVoltage1();
+            OnPropertyChanged(nameof(V1));
+
+            _v2 = _dataService.GetVoltage2();
+            OnPropertyChanged(nameof(V2));
+
+            _freq = _dataService.GetFrequency();
+            OnPropertyChanged(nameof(Freq));
+
+            _isExitInput = _dataService.GetExternalEnable() == 0 ? false : true;
+            OnPropertyChanged(nameof(IsExitInput));
+
+            _isEnableOutput = (_dataService.GetOutputEnable() == 0 ? false : true);
+            OnPropertyChanged(nameof(IsEnableOutput));
+        }
+
+
+        public double V1
+        {
+            get
+            {
+                return _v1;
+            }
+            set
+            {
+                // The value is rounded to 3 decimals before comparing. For example, 5.0004 rounds
+                // to 5.0, matches a current 5.0, and sends nothing.
+                double vv = Math.Round(value, 3);
+                
+                if (Math.Abs(_v1 - vv) > 0.0001)
+                {
+                    _dataService.SetVoltage1(vv);
+                    SetProperty(ref _v1, vv);
+                }
+            }
+        }
+
+        public double V2
+        {
+            get
+            {
+                return _v2;
+            }
+            set
+            {
+                double vv = Math.Round(value, 3);
+                
+                if (Math.Abs(_v2 - vv) > 0.0001)
+                {
+                    _dataService.SetVoltage2(vv);
+                    SetProperty(ref _v2, vv);
+                }
+            }
+        }
+
+        public double Freq
+        {
+            get
+            {
+                return _freq;
+            }
+            set
+            {
+                // An exact comparison with no rounding, unlike the voltages.
+                if(_freq != value)
+                {
+                    _dataService.SetFrequency(value);
+                    SetProperty(ref _freq, value);
+                    // This class only ever sets this flag; it never clears it.
+                    ZoomChange = true;
+                }
+            }
+        }
+
+        public bool IsEnableOutput
+        {
+            get
+            {
+                return _isEnableOutput;
+            }
+            set
+            {
+                if (_isEnableOutput != value)
+                {
+                    int en = value ? 1 : 0;
+                    _dataService.SetOutputEnable((OutputEnable)en);
+                    SetProperty(ref _isEnableOutput, value);
+                    // When output turns on, the current mode is sent again so the device matches
+                    // LCCMode.
+                    if (_isEnableOutput == true)
+                    {
+                        _dataService.SetOutputMode(_lccMode);
+                    }
+                }
+            }
+        }
+
+        public bool IsExitInput
+        {
+            get
+            {
+                return _isExitInput;
+            }
+            set
+            {
+                if (_isExitInput != value)
+                {
+                    int en = value ? 1 : 0;
+                    _dataService.SetExternalEnable((ExternalEnable)en);
+                    SetProperty(ref _isExitInput, value);
+                    OnPropertyChanged(nameof(IsFreqShow));
+                }
+            }
+        }
+
+        // 只有模调才需要频率输入
+        public bool IsFreqShow
+        {
+            // Also false while external input is on. Setters that change the mode or external
+            // input raise this name too.
+            get
+            {
+                return _lccMode == LCCOutputMode.Modulation && !_isExitInput;
+            }
+        }
+
+        public LCCOutputMode LCCMode
+        {
+            get
+            {
+                return _lccMode;
+            }
+            set
+            {
+                if(_lccMode != value)
+                {
+                    _dataService.SetOutputMode(value);
+                    SetProperty(ref _lccMode, value);
+                    OnPropertyChanged(nameof(IsFreqShow));
+                    OnPropertyChanged(nameof(IsVol1));
+                    OnPropertyChanged(nameof(IsVol2));
+                    ZoomChange = true;
+                }
+            }
+        }
+
+        public bool IsVol1
+        {
+            get
+            {
+                return _lccMode == LCCOutputMode.OUT_V1;
+            }
+        }
+
+        public bool IsVol2
+        {
+            get
+            {
+                return _lccMode == LCCOutputMode.OUT_V2;
+            }
+        }
+
+        public bool IsModulation
+        {
+            get
+            {
+                return _lccMode == LCCOutputMode.Modulation;
+            }
+        }
+
+        /// <summary>
+        /// Polls all six values before changing any field, so a read that throws leaves the model
+        /// untouched. Fields are written directly, and events fire only for real changes, so
+        /// nothing is written back to the device.
+        /// </summary>
+        internal void UpdateStatus()
+        {
+            var v1 = _dataService.GetVoltage1();
+            var v2 = _dataService.GetVoltage2();
+            var freq = _dataService.GetFrequency();
+            var exitInput = _dataService.GetExternalEnable() == 0 ? false : true;
+            var enableOutput = _dataService.GetOutputEnable() == 0 ? false : true;
+            var mode = _dataService.GetOutputMode();
+
+            double newV1 = Math.Round(v1, 3);
+            if (Math.Abs(_v1 - newV1) > 0.0001)
+            {
+                _v1 = newV1;
+                OnPropertyChanged(nameof(V1));
+            }
+
+            newV1 = Math.Round(v2, 3);
+            if (Math.Abs(_v2 - newV1) > 0.0001)
+            {
+                _v2 = newV1;
+                OnPropertyChanged(nameof(V2));
+            }
+
+            // Frequency is compared within 0.0001 but is not rounded.
+            if(Math.Abs(_freq - freq) > 0.0001)
+            {
+                _freq = freq;
+                OnPropertyChanged(nameof(Freq));
+                ZoomChange = true;
+            }
+
+            LCCOutputMode newMode = _lccMode;
+            // Device codes 0, 1 and 2 map to the three modes. Any other code keeps the current
+            // mode.
+            switch(mode)
+            {
+                case 0:
+                    newMode = LCCOutputMode.Modulation;
+                    break;
+                case 1:
+                    newMode = LCCOutputMode.OUT_V1;
+                    break;
+                case 2:
+                    newMode = LCCOutputMode.OUT_V2;
+                    break;
+            }
+
+            if (exitInput != _isExitInput)
+            {
+                _isExitInput = exitInput;
+                OnPropertyChanged(nameof(IsExitInput));
+                OnPropertyChanged(nameof(IsFreqShow));
+            }
+
+            if(enableOutput != _isEnableOutput)
+            {
+                _isEnableOutput = enableOutput;
+                OnPropertyChanged(nameof(IsEnableOutput));
+            }
+
+            if(newMode != _lccMode)
+            {
+                _lccMode = newMode;
+                OnPropertyChanged(nameof(LCCMode));
+                // IsModulation is raised here, although the LCCMode setter does not raise it.
+                OnPropertyChanged(nameof(IsModulation));
+                OnPropertyChanged(nameof(IsVol1));
+                OnPropertyChanged(nameof(IsVol2));
+                OnPropertyChanged(nameof(IsFreqShow));
+            }
+        }
+    }
+}

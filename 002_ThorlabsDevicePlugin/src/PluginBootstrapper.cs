@@ -1,0 +1,14 @@
+using Prism.Unity;
+using Microsoft.Practices.Unity;
+using Prism.Modularity;
+using Thorlabs.Device.Shared.Localization;
+
+namespace Thorlabs.Device.Plugin
+{
+  /// <summary>
+  /// Uses the default Unity bootstrapper. Run sets up the container and ServiceLocator.
+  /// </summary>
+  internal class PluginBootstrapper : UnityBootstrapper
+  {
+  }
+}
