@@ -6,7 +6,7 @@ namespace Thorlabs.Device.Shell
 
     using Infrastructure;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Prism.Unity;
 

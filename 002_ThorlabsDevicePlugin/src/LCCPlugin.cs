@@ -1,5 +1,5 @@
-using Microsoft.Practices.Unity;
-using Microsoft.Practices.ServiceLocation;
+using Unity;
+using CommonServiceLocator;
 using Thorlabs.Device.Plugin.Localization;
 using Thorlabs.Device.Plugin.Model;
 using Thorlabs.Device.Shared;

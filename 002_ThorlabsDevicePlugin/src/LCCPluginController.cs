@@ -6,16 +6,10 @@ using System;
 using System.Runtime.Remoting.Channels;
 using System.Windows;
 using System.Windows.Ink;
-using Abt.Controls.SciChart.Visuals.Annotations;
 using Prism.Commands;
 using Thorlabs.PluginInterfaces;
-using Thorlabs.PluginInterfaces.MotionControl.MotorGeneric.Enum;
-using Thorlabs.PluginInterfaces.MotionControl.MotorGeneric.Params;
-using Thorlabs.Device.Plugin.Events;
 using Thorlabs.Device.Plugin.ViewModel;
 using Thorlabs.Device.Shared;
-using Thorlabs.Device.Shared.Commands;
-using Thorlabs.Device.Shared.Events;
 using Thorlabs.Device.Shared.Helper;
 using Thorlabs.Device.Shared.Localization;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Thorlabs.Device.Plugin.Common;
 using Thorlabs.Device.Plugin.Model;
 using Thorlabs.Device.Shared.Common;

@@ -23,15 +23,14 @@ namespace Thorlabs.Device.Plugin
         private RibbonContent ribbonContent;
         private MainContent mainContent;
         private MainContentViewModel _mainViewModel;
-        private RibbonContentViewModel _topViewModel;
 
         // LCCPluginUI Constructor
         public LCCPluginUI()
         {
-            // View models are built up front so a view can bind to them as soon as it is
-            // requested.
+            // The main view model is built up front so the controller can reach it. The ribbon's
+            // view model is built with its view, after Connect has registered the model and
+            // sequence it works on.
             _mainViewModel = new MainContentViewModel();
-            _topViewModel = new RibbonContentViewModel();
         }
 
         // Implement PluginUI object. The LCC25 will be rendered on PluginUI on which
@@ -52,7 +51,7 @@ namespace Thorlabs.Device.Plugin
         {
             if (this.ribbonContent == null)
             {
-                this.ribbonContent = new RibbonContent(this._topViewModel);
+                this.ribbonContent = new RibbonContent(new RibbonContentViewModel());
             }
 
             return this.ribbonContent;

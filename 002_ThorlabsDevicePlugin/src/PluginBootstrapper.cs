@@ -1,6 +1,5 @@
 using Prism.Unity;
-using Microsoft.Practices.Unity;
-using Prism.Modularity;
+using Unity;
 using Thorlabs.Device.Shared.Localization;
 
 namespace Thorlabs.Device.Plugin

@@ -1,6 +1,6 @@
 using System;
-using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Unity;
+using CommonServiceLocator;
+using Unity;
 using System.Windows.Documents;
 using System.Windows.Media;
 using Prism.Unity;
@@ -13,7 +13,6 @@ using Telerik.Windows.Controls;
 using System.Collections.Generic;
 using Thorlabs.Device.Plugin.Localization;
 using Thorlabs.Device.Plugin.Model;
-using Thorlabs.Device.Plugin.Services;
 using Thorlabs.Device.Plugin.ViewModel;
 using Thorlabs.PluginInterfaces;
 using Thorlabs.Device.Shared.Common;

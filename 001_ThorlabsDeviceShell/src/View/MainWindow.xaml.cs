@@ -29,6 +29,8 @@ namespace Thorlabs.Device.Shell.View
             this.Header = ThorlabsProduct.ProductShortDisplayName;
             vm = new MainWindowViewModel();
             this.DataContext = vm;
+            this.Loaded += (_, __) => vm.WindowLoadedCommand.Execute(null);
+            this.Closed += (_, __) => vm.ClosingCommand.Execute(null);
         }
 
         private void OnDeviceConnected(DeviceDetail device)

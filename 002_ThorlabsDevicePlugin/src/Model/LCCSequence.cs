@@ -10,7 +10,7 @@ using System.Windows;
 using Prism.Events;
 using Prism.Mvvm;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using Thorlabs.Device.Plugin.Common;
 using Thorlabs.Device.Plugin.Localization;

@@ -5,6 +5,11 @@ using Thorlabs.Device.Shared.Helper;
 namespace Thorlabs.Device.Plugin.Model
 {
     /// <summary>
+    /// The parameter types match SeqItem's ushort Index and float Voltage.
+    /// </summary>
+    public delegate void ItemUpdated(ushort index, float vol);
+
+    /// <summary>
     /// One step of a sequence. Updated fires only when an accepted voltage actually changes.
     /// </summary>
     public class SeqItem : BindableBase

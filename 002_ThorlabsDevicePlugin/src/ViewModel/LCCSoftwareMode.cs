@@ -1,10 +1,9 @@
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Prism.Commands;
 using Prism.Mvvm;
-using Prism.Regions;
 
 using Telerik.Windows.Controls;
 

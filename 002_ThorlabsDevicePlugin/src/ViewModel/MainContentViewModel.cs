@@ -20,8 +20,8 @@ using Thorlabs.Device.Plugin.View;
 using Thorlabs.Device.Shared.Common;
 using Thorlabs.Device.Shared.Helper;
 using Thorlabs.Device.Shared.PoolingService;
-using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Unity;
+using CommonServiceLocator;
+using Unity;
 
 namespace Thorlabs.Device.Plugin.ViewModel
 {
@@ -585,8 +585,8 @@ namespace Thorlabs.Device.Plugin.ViewModel
                 //The method can only be used in modulation mode
 
                 int repeatTimes = ((int)(500 / _lccDevice.Freq)) * 8;
-                float temp1V = _lccDevice.V1;
-                float temp2V = _lccDevice.V2;
+                float temp1V = (float)_lccDevice.V1;
+                float temp2V = (float)_lccDevice.V2;
 
                 for (int j = 0; j < 4; j++)
                 {
@@ -637,11 +637,11 @@ namespace Thorlabs.Device.Plugin.ViewModel
                 // Steady output plots whichever voltage IsVol1 selects.
                 if (_lccDevice.IsVol1)
                 {
-                    tempV = _lccDevice.V1;
+                    tempV = (float)_lccDevice.V1;
                 }
                 else
                 {
-                    tempV = _lccDevice.V2;
+                    tempV = (float)_lccDevice.V2;
                 }
 
                 // 80 points make 20 periods over 10 x units.

@@ -10,7 +10,7 @@ using Thorlabs.Device.Plugin.Localization;
 using Thorlabs.Device.Plugin.Model;
 using Prism.Events;
 using Thorlabs.Device.Shared.Common;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace Thorlabs.Device.Plugin.ViewModel
 {

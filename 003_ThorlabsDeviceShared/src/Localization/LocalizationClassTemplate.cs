@@ -1,0 +1,16 @@
+using System.Windows;
+
+namespace Thorlabs.Device.Shared.Localization
+{
+    /// <summary>
+    /// Per key enum: the registered localization service, and the attached property that keeps a
+    /// LocalString's subscriber alive as long as its element.
+    /// </summary>
+    public class LocalizationClassTemplate<TLocalizationKeyEnum>
+    {
+        protected static ILocalizationService service;
+
+        public static readonly DependencyProperty SubscriberProperty = DependencyProperty.RegisterAttached(
+            "Subscriber", typeof(object), typeof(LocalizationClassTemplate<TLocalizationKeyEnum>));
+    }
+}
