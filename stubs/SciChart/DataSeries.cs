@@ -47,6 +47,8 @@ namespace Abt.Controls.SciChart.Model.DataSeries
                     throw new ArgumentOutOfRangeException(nameof(value));
                 lock (_lock)
                 {
+                    if (value == _fifoCapacity)
+                        return;
                     _fifoCapacity = value;
                     if (value.HasValue)
                         Reallocate(value.Value); // keeps the newest points that fit
