@@ -48,12 +48,9 @@ namespace Thorlabs.Device.Tests
         [Fact]
         public void SdkSetsAndQueriesTheDevice()
         {
-            Simulator.Attach("SIM-A");
-            var dataService = new LCCDataService();
-            dataService.TryOpenDevice("SIM-A");
-            var sdk = new LCCSDK(dataService);
-            try
+            Simulator.WithOpenDevice(dataService =>
             {
+                var sdk = new LCCSDK(dataService);
                 sdk.InvokeNonQueryAction("SetVoltage1", 12.5);
                 sdk.InvokeNonQueryAction("SetOutputMode", 2);
                 double value;
@@ -71,11 +68,7 @@ namespace Thorlabs.Device.Tests
                 Assert.ThrowsAny<Exception>(() => sdk.InvokeNonQueryAction("SetVoltage1", 30));
                 sdk.InvokeQueryAction("GetVoltage1", out value);
                 Assert.Equal(12.5, value);
-            }
-            finally
-            {
-                dataService.TryCloseDevice();
-            }
+            });
         }
 
         [Fact]
@@ -99,10 +92,7 @@ namespace Thorlabs.Device.Tests
         [Fact]
         public void ModelReadsWritesAndFollowsTheDevice()
         {
-            Simulator.Attach("SIM-A");
-            var dataService = new LCCDataService();
-            dataService.TryOpenDevice("SIM-A");
-            try
+            Simulator.WithOpenDevice(dataService =>
             {
                 var model = new LCCModel(dataService);
                 model.Init();
@@ -124,29 +114,18 @@ namespace Thorlabs.Device.Tests
                 // A refused value throws and keeps the old one.
                 Assert.ThrowsAny<Exception>(() => model.V1 = 26);
                 Assert.Equal(5.0, model.V1);
-            }
-            finally
-            {
-                dataService.TryCloseDevice();
-            }
+            });
         }
 
         [Fact]
         public void ALostDeviceFailsEveryCall()
         {
-            Simulator.Attach("SIM-A");
-            var dataService = new LCCDataService();
-            dataService.TryOpenDevice("SIM-A");
-            try
+            Simulator.WithOpenDevice(dataService =>
             {
                 Simulator.Attach();
                 Assert.ThrowsAny<Exception>(() => dataService.GetVoltage1());
                 Assert.ThrowsAny<Exception>(() => new LCCModel(dataService).UpdateStatus());
-            }
-            finally
-            {
-                dataService.TryCloseDevice();
-            }
+            });
         }
     }
 }

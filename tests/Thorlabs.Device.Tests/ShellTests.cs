@@ -5,7 +5,6 @@ using System.Text;
 using System.Threading.Tasks;
 using CommonServiceLocator;
 using Thorlabs.Device.Plugin;
-using Thorlabs.Device.Plugin.Model;
 using Thorlabs.Device.Shared;
 using Thorlabs.Device.Shared.Helper;
 using Thorlabs.Device.Shell.Infrastructure;
@@ -45,23 +44,16 @@ namespace Thorlabs.Device.Tests
         [Fact]
         public void SupportShowsTheDeviceThenTheLog()
         {
-            Simulator.Attach("SIM-A");
-            var dataService = new LCCDataService();
-            dataService.TryOpenDevice("SIM-A");
-            ServiceLocator.Current.GetInstance<IUnityContainer>().RegisterInstance(dataService);
             var marker = Guid.NewGuid().ToString();
             LogHelper.Info(marker);
-            try
+            Simulator.WithOpenDevice(dataService =>
             {
+                ServiceLocator.Current.GetInstance<IUnityContainer>().RegisterInstance(dataService);
                 var text = new SupportWindowViewModel().LogMessage;
 
                 Assert.StartsWith("Product Name : LCC25\r\nSerial Number : SIM-A\r\nHardware Version : 1.0.0\r\n", text);
                 Assert.True(text.IndexOf(marker) > text.IndexOf("-----"));
-            }
-            finally
-            {
-                dataService.TryCloseDevice();
-            }
+            });
         }
 
         [Theory]

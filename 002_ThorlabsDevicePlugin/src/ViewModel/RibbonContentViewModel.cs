@@ -16,8 +16,7 @@ namespace Thorlabs.Device.Plugin.ViewModel
 {
     /// <summary>
     /// Ribbon commands that save and load settings as XML. The model and sequence come from the
-    /// container. They match the main view's instances only if this is built after Connect
-    /// registers them.
+    /// container; LCCPluginUI builds this after Connect has registered the main view's instances.
     /// </summary>
     public class RibbonContentViewModel : BindableBase
     {
