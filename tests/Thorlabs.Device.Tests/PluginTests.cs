@@ -1,5 +1,5 @@
 using System;
-using System.ComponentModel;
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Thorlabs.Device.Plugin;
@@ -103,7 +103,7 @@ namespace Thorlabs.Device.Tests
                 model.V2 = 7.25;
                 Assert.Equal(7.25, dataService.GetVoltage2());
 
-                var changed = new System.Collections.Generic.List<string>();
+                var changed = new List<string>();
                 model.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
                 new LCCSDK(dataService).InvokeNonQueryAction("SetOutputMode", (double)LCCOutputMode.OUT_V2);
                 model.UpdateStatus();
