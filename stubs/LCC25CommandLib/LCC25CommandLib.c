@@ -101,7 +101,7 @@ int List(unsigned char *b, int size)
     pthread_mutex_lock(&lock);
     pos = getenv("LCC25_SIM_SERIALS");
     while (next_serial(&pos, &tok, &n)) {
-        int len = snprintf(entry, sizeof entry, "%s%.*s,USB&VID_1313&LCC25&Thorlabs&SIM%d",
+        int len = snprintf(entry, sizeof entry, "%s%.*s,SIMULATOR&DEVICE&LCC25&Thorlabs&SIM%d",
                            count ? "," : "", (int)n, tok, count + 1);
         if (used + (size_t)len + 1 > (size_t)size)
             break; /* only whole entries, always NUL-terminated */

@@ -7,7 +7,6 @@ namespace Prism.Events
 {
     public enum ThreadOption
     {
-        PublisherThread,
         UIThread,
     }
 
@@ -49,7 +48,7 @@ namespace Prism.Events
     {
         private readonly List<KeyValuePair<Action<TPayload>, ThreadOption>> subscribers = new List<KeyValuePair<Action<TPayload>, ThreadOption>>();
 
-        public void Subscribe(Action<TPayload> action, ThreadOption threadOption = ThreadOption.PublisherThread)
+        public void Subscribe(Action<TPayload> action, ThreadOption threadOption)
         {
             lock (subscribers)
             {

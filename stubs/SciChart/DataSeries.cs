@@ -11,8 +11,6 @@ namespace Abt.Controls.SciChart.Model.DataSeries
 
         int? FifoCapacity { get; set; }
 
-        int Count { get; }
-
         void Clear();
 
         void InvalidateParentSurface(RangeMode rangeMode);
@@ -55,11 +53,6 @@ namespace Abt.Controls.SciChart.Model.DataSeries
                 }
                 OnChanged();
             }
-        }
-
-        public int Count
-        {
-            get { lock (_lock) return _count; }
         }
 
         public void Append(TX x, TY y)

@@ -27,9 +27,7 @@ namespace Abt.Controls.SciChart.Visuals
             nameof(SeriesColor), typeof(Brush), typeof(SciChartSurface),
             new FrameworkPropertyMetadata(Brushes.Green, FrameworkPropertyMetadataOptions.AffectsRender));
 
-        public static readonly DependencyProperty StrokeThicknessProperty = DependencyProperty.Register(
-            nameof(StrokeThickness), typeof(double), typeof(SciChartSurface),
-            new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.AffectsRender));
+        private const double StrokeThickness = 1.0;
 
         private int _redrawPending;
 
@@ -55,12 +53,6 @@ namespace Abt.Controls.SciChart.Visuals
         {
             get { return (Brush)GetValue(SeriesColorProperty); }
             set { SetValue(SeriesColorProperty, value); }
-        }
-
-        public double StrokeThickness
-        {
-            get { return (double)GetValue(StrokeThicknessProperty); }
-            set { SetValue(StrokeThicknessProperty, value); }
         }
 
         private static void OnDataSeriesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

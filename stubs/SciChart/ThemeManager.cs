@@ -6,7 +6,6 @@ namespace Abt.Controls.SciChart
 {
     public enum RangeMode
     {
-        None,
         ZoomToFit
     }
 

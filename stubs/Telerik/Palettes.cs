@@ -47,12 +47,10 @@ namespace Telerik.Windows.Controls
 
         public static FluentPalette Palette { get; } = new FluentPalette();
 
-        public Color AccentColor { get; set; }
         public Color MainColor { get; set; }
         public Color PrimaryColor { get; set; }
         public Color MarkerColor { get; set; }
         public Color AlternativeColor { get; set; }
-        public Color BasicColor { get; set; }
         public double FontSize { get; set; }
         public FontFamily FontFamily { get; set; }
     }

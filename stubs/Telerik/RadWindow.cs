@@ -9,7 +9,6 @@ namespace Telerik.Windows.Controls
     /// <summary>Event data of <see cref="RadWindow.Closed"/>.</summary>
     public class WindowClosedEventArgs : EventArgs
     {
-        public bool? DialogResult { get; set; }
     }
 
     /// <summary>Settings of <see cref="RadWindow.Alert"/>.</summary>
@@ -63,14 +62,13 @@ namespace Telerik.Windows.Controls
             CreateHost().Show();
         }
 
-        public bool? ShowDialog()
+        public void ShowDialog()
         {
             if (_host != null)
                 throw new InvalidOperationException("The window is already shown.");
             _dialogResult = null;
             _modal = true;
             CreateHost().ShowDialog();
-            return _dialogResult;
         }
 
         public void Close()
@@ -169,7 +167,7 @@ namespace Telerik.Windows.Controls
 
             var handler = Closed;
             if (handler != null)
-                handler(this, new WindowClosedEventArgs { DialogResult = _dialogResult });
+                handler(this, new WindowClosedEventArgs());
         }
     }
 }

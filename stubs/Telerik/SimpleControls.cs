@@ -13,7 +13,6 @@ namespace Telerik.Windows.Controls.RibbonView
     public enum ButtonSize
     {
         Small,
-        Medium,
         Large
     }
 }

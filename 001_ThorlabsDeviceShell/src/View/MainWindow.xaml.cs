@@ -6,6 +6,7 @@ using Thorlabs.Device.Shared;
 using Thorlabs.Device.Shell.Infrastructure;
 using System.Windows;
 using Thorlabs.Device.Shell.Localization;
+using Thorlabs.Device.Shared.Localization;
 
 namespace Thorlabs.Device.Shell.View
 {
@@ -31,6 +32,15 @@ namespace Thorlabs.Device.Shell.View
             this.DataContext = vm;
             this.Loaded += (_, __) => vm.WindowLoadedCommand.Execute(null);
             this.Closed += (_, __) => vm.ClosingCommand.Execute(null);
+            // The connect button's text is that of the view model's key, in the current language.
+            vm.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(vm.ConnectButtonLocalizationKind)) ShowConnectButtonText(); };
+            LocalizationManager.GetInstance().LanguageChangedEvent += (_, __) => ShowConnectButtonText();
+            ShowConnectButtonText();
+        }
+
+        private void ShowConnectButtonText()
+        {
+            connectButton.Text = localizationService.GetLocalizationString(vm.ConnectButtonLocalizationKind);
         }
 
         private void OnDeviceConnected(DeviceDetail device)
@@ -38,12 +48,11 @@ namespace Thorlabs.Device.Shell.View
             if (device != null)
             {
                 // The plugin supplies both the ribbon tool view and the main view. Once they are
-                // shown, the connect button switches to its disconnect image and text.
+                // shown, the connect button switches to its disconnect image.
                 ToolContent.Content = device.Plugin.GetPluginUI().GetTopView();
                 MainContent.Content = device.Plugin.GetPluginUI().GetMainView();
                 connectButton.LargeImage = this.Resources["Link_Broken_OutlineDrawingImage"] as System.Windows.Media.ImageSource;
                 connectButton.SmallImage = this.Resources["Link_Broken_OutlineDrawingImage"] as System.Windows.Media.ImageSource;
-                connectButton.Text = localizationService.GetLocalizationString(ShellLocalizationKey.DisconnectRibbonButton);
             }
             else
             {
@@ -51,7 +60,6 @@ namespace Thorlabs.Device.Shell.View
                 MainContent.Content = null;
                 connectButton.LargeImage = this.Resources["Link_OutlineDrawingImage"] as System.Windows.Media.ImageSource;
                 connectButton.SmallImage = this.Resources["Link_OutlineDrawingImage"] as System.Windows.Media.ImageSource;
-                connectButton.Text = localizationService.GetLocalizationString(ShellLocalizationKey.ConnectRibbonButton);
             }
 
             // The header names a specific device only in single-connection mode. With several

@@ -51,7 +51,7 @@ namespace Thorlabs.Device.Shell.ViewModel
         public ICommand ClosingCommand { get; private set; }
         public ICommand WindowLoadedCommand { get; private set; }
         /// <summary>
-        /// The view binds to this for the connect button text, and IsConnected keeps it in step.
+        /// The view shows this key's text on the connect button, and IsConnected keeps it in step.
         /// </summary>
         public ShellLocalizationKey ConnectButtonLocalizationKind
         {

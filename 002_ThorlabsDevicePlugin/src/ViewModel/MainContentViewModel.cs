@@ -466,7 +466,8 @@ namespace Thorlabs.Device.Plugin.ViewModel
                 Owner = Application.Current.MainWindow as ContentControl
             };
 
-            bool? result = setting.ShowDialog();
+            setting.ShowDialog();
+            bool? result = setting.DialogResult;
             if (result == true)
             {
 
