@@ -40,8 +40,8 @@ namespace Thorlabs.Device.Shell
         /// </param>
         protected override void OnStartup(StartupEventArgs e)
         {
-            // Any exception while building and showing the shell is logged as fatal here rather
-            // than propagating out of OnStartup.
+            // Any exception while building and showing the shell is logged as fatal here, with its
+            // stack trace, rather than propagating out of OnStartup, and the program then ends.
             try
             {
                 var bootstrapper = new CustomBootstrapper();
@@ -49,7 +49,8 @@ namespace Thorlabs.Device.Shell
             }
             catch (Exception ex)
             {
-                LogHelper.Fatal(ex.Message);
+                LogHelper.Fatal(ex.ToString());
+                Shutdown();
             }
         }
 

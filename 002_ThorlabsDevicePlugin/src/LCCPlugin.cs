@@ -48,8 +48,7 @@ namespace Thorlabs.Device.Plugin
         // Implement Disposable interface to release resources.
         public override void Dispose()
         {
-            // Resets only the global resources and font metadata; the connection is not touched
-            // here.
+            // Resets only the global resources; the connection is not touched here.
             PluginExtension.Dispose();
         }
 

@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 using Telerik.Windows.Controls;
 using System.Collections.Generic;
+using System.Linq;
 using Thorlabs.Device.Plugin.Localization;
 using Thorlabs.Device.Plugin.Model;
 using Thorlabs.Device.Plugin.ViewModel;
@@ -57,9 +58,8 @@ namespace Thorlabs.Device.Plugin
     {
       // Clears every merged dictionary of the application, not only the ones this plugin added.
       Application.Current.Resources.MergedDictionaries.Clear();
-      // Restores the font defaults overridden in SetPalette.
-      TextElement.FontFamilyProperty.OverrideMetadata(typeof(TextElement), TextElement.FontFamilyProperty.DefaultMetadata);
-      TextBlock.FontFamilyProperty.OverrideMetadata(typeof(TextBlock), TextBlock.FontFamilyProperty.DefaultMetadata);
+      // The font defaults set in SetPalette stay: WPF takes one metadata override per type and
+      // keeps it for the life of the process.
     }
 
     public static void Init(bool isStandAlone)
@@ -100,11 +100,14 @@ namespace Thorlabs.Device.Plugin
 
       // In hosted mode AppPath is read from the 32-bit view of HKLM. If the key or the folder is
       // missing, InstallDirectory is left unchanged.
-      var subKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey($@"Software\Thorlabs\{ThorlabsProduct.ProductName}");
-      if (subKey != null)
+      using (var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+      using (var subKey = baseKey.OpenSubKey($@"Software\Thorlabs\{ThorlabsProduct.ProductName}"))
       {
-        var path = Convert.ToString(subKey.GetValue("AppPath"));
-        if (Directory.Exists(path)) ThorlabsProduct.InstallDirectory = path;
+        if (subKey != null)
+        {
+          var path = Convert.ToString(subKey.GetValue("AppPath"));
+          if (Directory.Exists(path)) ThorlabsProduct.InstallDirectory = path;
+        }
       }
     }
 
@@ -129,7 +132,8 @@ namespace Thorlabs.Device.Plugin
         {
           Source = new Uri(themeSource, UriKind.RelativeOrAbsolute)
         };
-        if (!Application.Current.Resources.MergedDictionaries.Contains(res))
+        // Compared by source, as a new dictionary is never the same instance as a merged one.
+        if (!Application.Current.Resources.MergedDictionaries.Any(d => d.Source == res.Source))
           Application.Current.Resources.MergedDictionaries.Add(res);
       }
       // For example, "Material" gives Styles/ThorlabsMaterialStyles.xaml. It is merged after the
@@ -159,11 +163,11 @@ namespace Thorlabs.Device.Plugin
     public static void SetPalette(string themeName)
     {
       var font = new FontFamily("Segoe UI");
-      // OverrideMetadata cannot run twice for the same type, so the current default is compared
-      // first.
-      if (!TextElement.FontFamilyProperty.DefaultMetadata.DefaultValue.Equals(font))
+      // OverrideMetadata cannot run twice for the same type, so the type's current default, which
+      // reflects an earlier override, is compared first.
+      if (!TextElement.FontFamilyProperty.GetMetadata(typeof(TextElement)).DefaultValue.Equals(font))
         TextElement.FontFamilyProperty.OverrideMetadata(typeof(TextElement), new FrameworkPropertyMetadata(font));
-      if (!TextBlock.FontFamilyProperty.DefaultMetadata.DefaultValue.Equals(font))
+      if (!TextBlock.FontFamilyProperty.GetMetadata(typeof(TextBlock)).DefaultValue.Equals(font))
         TextBlock.FontFamilyProperty.OverrideMetadata(typeof(TextBlock), new FrameworkPropertyMetadata(font));
       // Colours are ARGB hex strings. The first byte is alpha, so #40FFFFFF is translucent white.
       MaterialPalette.Palette.AccentNormalColor = (Color)ColorConverter.ConvertFromString("#FF92D050");

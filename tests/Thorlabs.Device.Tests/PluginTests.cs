@@ -111,6 +111,10 @@ namespace Thorlabs.Device.Tests
                 Assert.Contains("LCCMode", changed);
                 Assert.False(model.IsFreqShow);
 
+                changed.Clear();
+                model.LCCMode = LCCOutputMode.Modulation;
+                Assert.Contains("IsModulation", changed);
+
                 // A refused value throws and keeps the old one.
                 Assert.ThrowsAny<Exception>(() => model.V1 = 26);
                 Assert.Equal(5.0, model.V1);

@@ -1,4 +1,5 @@
 using System.Threading;
+using System.Threading.Tasks;
 using Thorlabs.Device.Shared.PoolingService;
 using Xunit;
 
@@ -14,6 +15,8 @@ namespace Thorlabs.Device.Tests
             int passes = 0;
             service.PoolingExecuteEvent += (s, e) => Interlocked.Increment(ref passes);
 
+            // Nothing runs yet, so there is nothing to wait for.
+            Assert.True(Task.Run(() => service.StopPooling()).Wait(5000));
             service.StartPooling();
             SpinWait.SpinUntil(() => passes >= 3, 5000);
             service.StopPooling();
@@ -47,11 +50,37 @@ namespace Thorlabs.Device.Tests
             Thread.Sleep(100);
             Assert.Equal("device lost", message);
             Assert.Equal(1, passes);
+            // The paused loop has no pass to finish.
+            Assert.True(Task.Run(() => service.StopPooling()).Wait(5000));
 
             service.StartPooling();
             SpinWait.SpinUntil(() => passes >= 2, 5000);
             service.Dispose();
             Assert.True(passes >= 2);
+        }
+
+        [Fact]
+        public void DisposeDuringAFailingPassLetsThePassFinish()
+        {
+            var service = new PoolingService();
+            var inPass = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            string message = null;
+            service.PoolingExecuteEvent += (s, e) =>
+            {
+                inPass.Set();
+                release.Wait();
+                e.IsExecutionSuccessful = false;
+                e.WarningMessage = "device lost";
+            };
+            service.PoolingExecuteFailedEvent += (s, e) => message = e.Message;
+
+            service.StartPooling();
+            Assert.True(inPass.Wait(5000));
+            service.Dispose();
+            release.Set();
+
+            Assert.True(SpinWait.SpinUntil(() => message != null, 5000));
         }
     }
 }

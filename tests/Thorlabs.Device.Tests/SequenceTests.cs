@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Thorlabs.Device.Plugin;
 using Thorlabs.Device.Plugin.Model;
 using Xunit;
@@ -26,6 +28,11 @@ namespace Thorlabs.Device.Tests
             sequence.SetSequence(2, 1, 0.5f, 300);
             Assert.Equal(new[] { 2f, 1.5f, 1f }, sequence.Items.Select(i => i.Voltage));
             Assert.Equal(300u, sequence.Intervals);
+
+            // The step is a size, whatever its sign; a zero step is refused.
+            Assert.True(Task.Run(() => sequence.SetSequence(0, 1, -0.5f, 200)).Wait(5000));
+            Assert.Equal(new[] { 0f, 0.5f, 1f }, sequence.Items.Select(i => i.Voltage));
+            Assert.Throws<ArgumentOutOfRangeException>(() => sequence.SetSequence(0, 1, 0, 200));
         }
 
         [Fact]
@@ -47,6 +54,11 @@ namespace Thorlabs.Device.Tests
             sequence.Clean();
             Assert.Empty(sequence.Items);
             Assert.False(sequence.IsNotMinSteps);
+
+            // The selection from before Clean is no longer listed, so the last step goes.
+            sequence.SetSequence(1, 3, 1, 200);
+            sequence.Remove();
+            Assert.Equal(new[] { 1f, 2f }, sequence.Items.Select(i => i.Voltage));
         }
 
         [Fact]

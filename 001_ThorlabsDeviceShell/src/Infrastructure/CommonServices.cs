@@ -119,7 +119,7 @@ namespace Thorlabs.Device.Shell.Infrastructure
 
                 device.Plugin.GetControler().Connect(device.SerialNumber);
 
-                LogHelper.Error("Connect " + serialNumber + " successfully!");
+                LogHelper.Info("Connect " + serialNumber + " successfully!");
 
                 device.IsConnected = true;
 

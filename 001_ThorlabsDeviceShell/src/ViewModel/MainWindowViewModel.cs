@@ -186,8 +186,8 @@ namespace Thorlabs.Device.Shell.ViewModel
                 OkButtonContent = localizationService.GetLocalizationString(ShellLocalizationKey.OK),
             });
             LogHelper.Info(sn + "  connct lost!");
-            // Disconnects the stored serial rather than sn from the event.
-            commonServices.DisconnectDevice(_serialNumber);
+            // Disconnects the device the event reports lost.
+            commonServices.DisconnectDevice(sn);
             IsConnected= false;
         }
 

@@ -78,8 +78,8 @@ namespace Thorlabs.Device.Plugin.Model
 
                     // The hardware version is the fourth space-separated token on the second
                     // CR-separated line. For example, a second line of "a b c 2.0" gives "2.0". A
-                    // shorter reply throws IndexOutOfRangeException, and the catch below returns
-                    // ERROR.
+                    // shorter reply throws IndexOutOfRangeException, and the catch below closes the
+                    // device and returns ERROR.
                     string[] readData = GetId().Split('\r');
                     _hardwareVersion = readData[1].Split(' ')[3];
 
@@ -96,6 +96,11 @@ namespace Thorlabs.Device.Plugin.Model
             }
             catch
             {
+                if (deviceHandle >= 0)
+                {
+                    LCC25CommandProvider.Close(deviceHandle);
+                    deviceHandle = -1;
+                }
                 SerialNO = string.Empty;
                 return ERROR;
             }

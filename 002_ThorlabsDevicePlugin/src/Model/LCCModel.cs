@@ -170,6 +170,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     _dataService.SetOutputMode(value);
                     SetProperty(ref _lccMode, value);
+                    OnPropertyChanged(nameof(IsModulation));
                     OnPropertyChanged(nameof(IsFreqShow));
                     OnPropertyChanged(nameof(IsVol1));
                     OnPropertyChanged(nameof(IsVol2));
@@ -271,7 +272,6 @@ namespace Thorlabs.Device.Plugin.Model
             {
                 _lccMode = newMode;
                 OnPropertyChanged(nameof(LCCMode));
-                // IsModulation is raised here, although the LCCMode setter does not raise it.
                 OnPropertyChanged(nameof(IsModulation));
                 OnPropertyChanged(nameof(IsVol1));
                 OnPropertyChanged(nameof(IsVol2));

@@ -142,7 +142,6 @@ namespace Thorlabs.Device.Plugin.Model
         }
 
         private CancellationTokenSource _tokenSource;
-        private CancellationToken _ct;
 
         private static PluginLocalizationService localizationService = PluginLocalizationService.GetInstance();
         private IEventAggregator _eventAggregator = ServiceLocator.Current.GetInstance<IEventAggregator>();
@@ -236,7 +235,7 @@ namespace Thorlabs.Device.Plugin.Model
             }
 
             int index = 0;
-            if (_selectedItem != null)
+            if (_selectedItem != null && _items.Contains(_selectedItem))
             {
                 index = _items.IndexOf(_selectedItem);
                 for (int i = index; i < _items.Count - 1; i++)
@@ -247,7 +246,7 @@ namespace Thorlabs.Device.Plugin.Model
             }
             else
             {
-                // With no selection, only the last item is removed.
+                // With no selection in the list, only the last item is removed.
                 index = _items.Count;
             }
 
@@ -282,7 +281,7 @@ namespace Thorlabs.Device.Plugin.Model
             this.UpdateAddDeleteStatus();
         }
 
-        private void SequenceTask()
+        private void SequenceTask(CancellationToken ct)
         {
             try
             {
@@ -294,10 +293,11 @@ namespace Thorlabs.Device.Plugin.Model
                 bool isMinT = Items.Max(i => i.Duration < 50);
                 //确保软件延时50ms内不抖动 
                 Stopwatch wethSW = Stopwatch.StartNew();
+                Task write = Task.CompletedTask;
                 // With CycleNumber 0 the body never runs, in either mode.
                 while (count < CycleNumber)
                 {
-                    if (_ct.IsCancellationRequested)
+                    if (ct.IsCancellationRequested)
                     {
                         return;
                     }
@@ -305,16 +305,23 @@ namespace Thorlabs.Device.Plugin.Model
                         SelectedItem.IsSelected = false;
                     foreach (var item in Items)
                     {
-                        if (_ct.IsCancellationRequested)
+                        if (ct.IsCancellationRequested)
                         {
                             return;
                         }
                         // Invoke blocks until the UI thread has set the highlight.
                         Application.Current.Dispatcher.Invoke(() => item.IsSelected = true);
                         // The device write is not awaited, so its I/O time does not lengthen the
-                        // step's hold time.
-                        Task.Run(() =>
+                        // step's hold time. The previous step's write is awaited first, so writes
+                        // reach the device in step order and a failed write ends the run.
+                        write.GetAwaiter().GetResult();
+                        write = Task.Run(() =>
                         {
+                            // A write still pending when Stop is pressed is dropped.
+                            if (ct.IsCancellationRequested)
+                            {
+                                return;
+                            }
                             _dataService.SetVoltage1(item.Voltage);
                             SelectedItem = item;
 
@@ -333,6 +340,13 @@ namespace Thorlabs.Device.Plugin.Model
                         // and Pulse.
                         lock (_lockObject)
                         {
+                            // A Stop that came before this thread took the lock pulsed no waiter,
+                            // so its cancellation is checked before waiting.
+                            if (ct.IsCancellationRequested)
+                            {
+                                item.IsSelected = false;
+                                return;
+                            }
                             // Monitor.Wait rejects timeouts above int.MaxValue ms, so longer
                             // durations wait twice. For example, 4000000000 ms waits 2147483647
                             // and then 1852516353.
@@ -344,7 +358,7 @@ namespace Thorlabs.Device.Plugin.Model
                             {
                                 uint del = item.Duration - 2147483647;
                                 Monitor.Wait(_lockObject, TimeSpan.FromMilliseconds(2147483647));
-                                if (_ct.IsCancellationRequested)
+                                if (ct.IsCancellationRequested)
                                 {
                                     return;
                                 }
@@ -352,7 +366,7 @@ namespace Thorlabs.Device.Plugin.Model
                             }
                             // A Pulse from Stop lands here; the highlight is cleared before
                             // leaving.
-                            if (_ct.IsCancellationRequested)
+                            if (ct.IsCancellationRequested)
                             {
                                 item.IsSelected = false;
                                 return;
@@ -368,6 +382,7 @@ namespace Thorlabs.Device.Plugin.Model
                         CountDownCycle--;
                     }
                 }
+                write.GetAwaiter().GetResult();
 
                 IsStopped = true;
                 _eventAggregator.GetEvent<StatusBarUpdateEvent>().Publish(localizationService.GetLocalizationString(PluginLocalizationKey.SequenceStopped));
@@ -395,22 +410,25 @@ namespace Thorlabs.Device.Plugin.Model
             }
             _dataService.SetOutputMode(LCCOutputMode.Modulation);
 
-            _tokenSource = new CancellationTokenSource();
-            _ct = _tokenSource.Token;
+            // Each run keeps its own token and source, so a run stopped while a new one starts
+            // still sees its cancellation, and disposes only its own source.
+            var tokenSource = new CancellationTokenSource();
+            var ct = tokenSource.Token;
+            _tokenSource = tokenSource;
 
             // Passing the token means the task never runs if it is cancelled before it starts.
-            _softSequeceTask = new Task(() => { SequenceTask(); }, _ct);
+            _softSequeceTask = new Task(() => { SequenceTask(ct); }, ct);
             _softSequeceTask.Start();
 
             await _softSequeceTask;
 
             // After a normal end, SequenceTask has already set IsStopped, so this call returns at
             // its first check.
-            if (false == _ct.IsCancellationRequested)
+            if (false == ct.IsCancellationRequested)
             {
                 Stop();
             }
-            _tokenSource.Dispose();
+            tokenSource.Dispose();
         }
 
         public void Stop()
@@ -460,19 +478,24 @@ namespace Thorlabs.Device.Plugin.Model
             List<SeqItem> result = new List<SeqItem>();
             ushort idx = 1;
             // Direction comes from start versus end, and step is used as a magnitude in both
-            // branches.
+            // branches. A zero step would never reach the end.
+            decimal stepSize = Math.Abs((decimal)step);
+            if (stepSize == 0)
+            {
+                throw new ArgumentOutOfRangeException(nameof(step));
+            }
             if (start > end)
             {
                 // Decimal counting avoids float drift at the end point. For example, 0 to 1 in
                 // steps of 0.1 gives 11 steps, including 1.0.
-                for (decimal i = (decimal)start; i >= (decimal)end; i -= (decimal)step)
+                for (decimal i = (decimal)start; i >= (decimal)end; i -= stepSize)
                 {
                     result.Add(new SeqItem { Index = idx++, Voltage = (float)i, Duration = duration });
                 }
             }
             else
             {
-                for (decimal i = (decimal)start; i <= (decimal)end; i += (decimal)step)
+                for (decimal i = (decimal)start; i <= (decimal)end; i += stepSize)
                 {
                     result.Add(new SeqItem { Index = idx++, Voltage = (float)i, Duration = duration });
                 }

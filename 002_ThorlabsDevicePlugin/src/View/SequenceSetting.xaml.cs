@@ -72,8 +72,9 @@ namespace Thorlabs.Device.Plugin.View
             set
             {
                 float val = (float)System.Math.Round(value, 3);
-                // A step wider than the whole span is ignored.
-                if (val > System.Math.Abs(this._startV - this._endV))
+                // A step wider than the whole span, or one that would exceed the step limit, is
+                // ignored.
+                if (val > System.Math.Abs(this._startV - this._endV) || !IsNotOver(this._startV, this._endV, val))
                 {
                     return;
                 }
@@ -112,10 +113,10 @@ namespace Thorlabs.Device.Plugin.View
         }
         private bool IsNotOver(float start, float end, float step)
         {
-            // The step count is the span divided by the step. Start 0, end 25, step 5 gives 5, and
-            // anything above 512 is rejected. A zero step divides to infinity or NaN, and both
-            // fail the test.
-            return System.Math.Abs(start - end) / step <= 512;
+            // The step count is the span divided by the step's size. Start 0, end 25, step 5 gives
+            // 5, and anything above 512 is rejected. A zero step divides to infinity or NaN, and
+            // both fail the test.
+            return System.Math.Abs(start - end) / System.Math.Abs(step) <= 512;
         }
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         private void NotifyPropertyChanged([CallerMemberName] string propertyName = "") =>

@@ -317,6 +317,9 @@ namespace Thorlabs.Device.Plugin.ViewModel
                 {
                     LogHelper.Error(ex.Message);
                     ret = -1;
+                    // Initialisation may have failed before the flag was cleared above; clearing
+                    // it here lets this Disconnect close the device.
+                    _isDisconnecting = false;
                     Task.Run(() => {
                         this.Disconnect();
                     });

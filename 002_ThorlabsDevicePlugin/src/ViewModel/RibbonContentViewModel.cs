@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -96,16 +97,17 @@ namespace Thorlabs.Device.Plugin.ViewModel
                 System.Xml.XmlElement xDeviceEle = xmlDoc.CreateElement("UserDefined");
 
                 System.Xml.XmlAttribute xAttr = xmlDoc.CreateAttribute("V1");
-                // Voltages are written with three decimals.
-                xAttr.Value = _lccDevice.V1.ToString("N3");
+                // Voltages are written with three decimals. Numbers are written in the invariant
+                // culture, which XmlConvert reads back on load.
+                xAttr.Value = _lccDevice.V1.ToString("N3", CultureInfo.InvariantCulture);
                 xDeviceEle.Attributes.Append(xAttr);
 
                 xAttr = xmlDoc.CreateAttribute("V2");
-                xAttr.Value = _lccDevice.V2.ToString("N3");
+                xAttr.Value = _lccDevice.V2.ToString("N3", CultureInfo.InvariantCulture);
                 xDeviceEle.Attributes.Append(xAttr);
 
                 xAttr = xmlDoc.CreateAttribute("F");
-                xAttr.Value = _lccDevice.Freq.ToString();
+                xAttr.Value = _lccDevice.Freq.ToString(CultureInfo.InvariantCulture);
                 xDeviceEle.Attributes.Append(xAttr);
 
                 xAttr = xmlDoc.CreateAttribute("LCCMode");
@@ -143,7 +145,7 @@ namespace Thorlabs.Device.Plugin.ViewModel
                     xStepEle.Attributes.Append(xStepAttr);
 
                     xStepAttr = xmlDoc.CreateAttribute("Voltage");
-                    xStepAttr.Value = item.Voltage.ToString("N3");
+                    xStepAttr.Value = item.Voltage.ToString("N3", CultureInfo.InvariantCulture);
                     xStepEle.Attributes.Append(xStepAttr);
 
                     xStepAttr = xmlDoc.CreateAttribute("Duration");

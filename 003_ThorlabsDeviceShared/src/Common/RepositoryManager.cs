@@ -198,9 +198,11 @@ namespace Thorlabs.Device.Shared.Common
                     return false;
                 }
 
-                // Explicit and inherited rules are read with SIDs as identities. Rules for every
-                // identity count, not only the current user's.
-                var ruleCollection = directorySec.GetAccessRules(true, true, typeof(SecurityIdentifier)).Cast<FileSystemAccessRule>();
+                // Explicit and inherited rules are read with SIDs as identities. Only rules for the
+                // current user or one of the groups in effect for that user count.
+                var user = WindowsIdentity.GetCurrent();
+                var ruleCollection = directorySec.GetAccessRules(true, true, typeof(SecurityIdentifier)).Cast<FileSystemAccessRule>()
+                    .Where(rule => rule.IdentityReference.Equals(user.User) || user.Groups.Contains(rule.IdentityReference));
                 // A rule qualifies only if its rights contain every Write bit, as Modify or
                 // FullControl do; partial write rights are ignored.
                 foreach (var rule in ruleCollection.Where(rule => ((int)FileSystemRights.Write & (int)rule.FileSystemRights) == (int)FileSystemRights.Write))

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
+using Thorlabs.Device.Shared.Helper;
 
 namespace Thorlabs.Device.Shared.DeviceDataService
 {
@@ -90,16 +91,21 @@ namespace Thorlabs.Device.Shared.DeviceDataService
                 isDisposed = true;
 
                 autoResetEve.Set();
-                autoResetEve.Dispose();
                 queueStopEve.WaitOne();
+                // Disposed only after the queue thread has stopped waiting on it.
+                autoResetEve.Dispose();
 
                 queueThread = null;
 
-                // Items still queued are dropped without being run.
+                // Items still queued are dropped without being run, and their callers are
+                // released with a failed result.
                 while (!SerialQueue.IsEmpty)
                 {
                     ExecutionObject execution;
-                    SerialQueue.TryDequeue(out execution);
+                    if (SerialQueue.TryDequeue(out execution))
+                    {
+                        execution.Cancel();
+                    }
                 }
             }
         }
@@ -165,14 +171,34 @@ namespace Thorlabs.Device.Shared.DeviceDataService
 
         public void Invoke()
         {
-            Result = ExecutionFunc.Invoke();
+            // A call that throws gives the failed result -1, so the waiting caller is still
+            // released and the queue thread goes on.
+            try
+            {
+                Result = ExecutionFunc.Invoke();
+            }
+            catch (Exception e)
+            {
+                LogHelper.Error(e.Message);
+                Result = -1;
+            }
+            autoResetEve.Set();
+        }
+
+        /// <summary>
+        /// Releases the waiter with the failed result -1 without running the call.
+        /// </summary>
+        public void Cancel()
+        {
+            Result = -1;
             autoResetEve.Set();
         }
 
         public object WaitResult()
         {
-            // Returns only after Invoke has stored the result.
+            // Returns only after Invoke or Cancel has stored the result.
             autoResetEve.WaitOne();
+            autoResetEve.Dispose();
             return Result;
         }
     }

@@ -3,8 +3,8 @@ using System.Windows;
 namespace Thorlabs.Device.Shared.Localization
 {
     /// <summary>
-    /// Per key enum: the registered localization service, and the attached property that keeps a
-    /// LocalString's subscriber alive as long as its element.
+    /// Per key enum: the registered localization service, and the attached property that keeps the
+    /// LocalString subscribers of an element alive as long as that element.
     /// </summary>
     public class LocalizationClassTemplate<TLocalizationKeyEnum>
     {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
@@ -19,6 +20,7 @@ namespace Thorlabs.Device.Shared.Localization
         private static readonly LocalizationManager manager = LocalizationManager.GetInstance();
         private object element;//the subscriber obj
         private PropertyInfo propertyInfo;
+        private DependencyProperty dependencyProperty;
         private ILocalizationService localizationService;
         private TLocalizationKeyEnum kind;
 
@@ -29,14 +31,17 @@ namespace Thorlabs.Device.Shared.Localization
         /// <param name="_localizationService"> localizationservice.</param>
         /// <param name="_propertyInfo"> the updated property.</param>
         /// <param name="_kind">the string value , such as btn_Close.</param>
-        public LocalizationSubscriber(object frameworkElement, ILocalizationService _localizationService, PropertyInfo _propertyInfo, TLocalizationKeyEnum _kind)
+        /// <param name="_dependencyProperty">the updated property when it has no CLR property, as an attached one.</param>
+        public LocalizationSubscriber(object frameworkElement, ILocalizationService _localizationService, PropertyInfo _propertyInfo, TLocalizationKeyEnum _kind, DependencyProperty _dependencyProperty)
         {
             element = frameworkElement;
             localizationService = _localizationService;
             propertyInfo = _propertyInfo;
+            dependencyProperty = _dependencyProperty;
             kind = _kind;
             // The weak handler keeps the manager from holding the element alive, and the
-            // subscriber itself stays alive through the attached property set on the element.
+            // subscriber itself stays alive through the attached property set on the element, whose
+            // list holds every subscriber of that element.
             WeakEventManager<LocalizationManager, LanguageChangedEventArgs>.AddHandler(manager, "LanguageChangedEvent", DoWork);//take the Weak Reference
         }
         /// <summary>
@@ -47,7 +52,14 @@ namespace Thorlabs.Device.Shared.Localization
         private void DoWork(object sender, LanguageChangedEventArgs e)
         {
             //Update the value of the subscriber attribute.This function is called from the manager, register this function in the constructor.
-            propertyInfo.SetValue(element, localizationService.GetLocalizationString(kind));   
+            if (propertyInfo != null)
+            {
+                propertyInfo.SetValue(element, localizationService.GetLocalizationString(kind));
+            }
+            else
+            {
+                (element as DependencyObject).SetValue(dependencyProperty, localizationService.GetLocalizationString(kind));
+            }
         }
 
     }
@@ -89,7 +101,7 @@ namespace Thorlabs.Device.Shared.Localization
                 var TargetObject = provideValueTarget.TargetObject;                             //get frameworkelement or convern datagridtextColumn object, the element you dragged.
                 var baseType = provideValueTarget.TargetObject.GetType();                      
                 // The target property's name is used to find the matching CLR property so the
-                // subscriber can set it by reflection.
+                // subscriber can set it by reflection; without one it sets the dependency property.
                 var propertyInfo = baseType.GetProperty(provideValueTarget.TargetProperty.ToString());  //get the property of the element you dragged.
 
                 // In a shared context such as a template, returning the extension itself lets WPF
@@ -99,10 +111,13 @@ namespace Thorlabs.Device.Shared.Localization
                     return this;
                 }
 
-                LocalizationSubscriber<TLocalizationKeyEnum> subscriber = new LocalizationSubscriber<TLocalizationKeyEnum>(TargetObject, localizationService,propertyInfo, Kind);
+                LocalizationSubscriber<TLocalizationKeyEnum> subscriber = new LocalizationSubscriber<TLocalizationKeyEnum>(TargetObject, localizationService,propertyInfo, Kind, provideValueTarget.TargetProperty as DependencyProperty);
 
-                //Set Subscriber property attached to a dependency object
-                (TargetObject as DependencyObject).SetValue(LocalizationClassTemplate<TLocalizationKeyEnum>.SubscriberProperty, subscriber);
+                //Set Subscriber property attached to a dependency object, kept in a list so that
+                //each localized property of the element keeps its own subscriber
+                var subscribers = (TargetObject as DependencyObject).GetValue(LocalizationClassTemplate<TLocalizationKeyEnum>.SubscriberProperty) as List<object> ?? new List<object>();
+                subscribers.Add(subscriber);
+                (TargetObject as DependencyObject).SetValue(LocalizationClassTemplate<TLocalizationKeyEnum>.SubscriberProperty, subscribers);
 
                 //convert label content into localized language
                 return localizationService.GetLocalizationString(Kind);

@@ -63,6 +63,8 @@ namespace Thorlabs.Device.Shared.PoolingService
                 {
                     // A failed pass pauses the loop until StartPooling is called again.
                     poolingEve.Reset();
+                    // StopPooling has no successful pass to wait for while the loop is paused.
+                    poolingStopEve.Set();
                     PoolingExecuteFailedEvent?.Invoke(this, new PoolingExecuteFailedEventArgs() { Message=eArgs.WarningMessage});
                     continue;
                 }
@@ -71,6 +73,8 @@ namespace Thorlabs.Device.Shared.PoolingService
                 // Signals StopPooling that a successful pass, including its sleep, has completed.
                 poolingStopEve.Set();
             }
+            // Closed here, after the loop's last use, rather than by Dispose while a pass runs.
+            poolingEve.Close();
         }
 
         public void CancelSinglePooling()
@@ -83,9 +87,8 @@ namespace Thorlabs.Device.Shared.PoolingService
             if (isDisposed) return;
 
             isStopPooling = true;
-            // Wakes the loop if it is paused so it can see the stop flag and exit.
+            // Wakes the loop if it is paused so it can see the stop flag, exit and close the gate.
             poolingEve.Set();
-            poolingEve.Close();
 
             isDisposed = true;
         }
@@ -111,7 +114,8 @@ namespace Thorlabs.Device.Shared.PoolingService
 
         public void StopPooling()
         {
-            if (isDisposed) return;
+            // Before StartPooling no pass runs, so there is nothing to wait for.
+            if (isDisposed || poolingThread.ThreadState == ThreadState.Unstarted) return;
 
             poolingEve.Reset();
             // Blocks until the current successful pass finishes its sleep.

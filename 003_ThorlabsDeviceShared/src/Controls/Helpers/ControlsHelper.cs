@@ -28,7 +28,12 @@ namespace Thorlabs.Device.Shared.Controls.Helpers
 
         private static void LostFocusOnEnterPropertyChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            (sender as UIElement).KeyDown += Element_KeyDown;
+            // Removed first, so the handler is attached once and only while the value is true.
+            (sender as UIElement).KeyDown -= Element_KeyDown;
+            if ((bool)e.NewValue)
+            {
+                (sender as UIElement).KeyDown += Element_KeyDown;
+            }
         }
 
         private static void Element_KeyDown(object sender, KeyEventArgs e)
