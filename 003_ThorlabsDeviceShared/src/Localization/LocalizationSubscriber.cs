@@ -52,13 +52,14 @@ namespace Thorlabs.Device.Shared.Localization
         private void DoWork(object sender, LanguageChangedEventArgs e)
         {
             //Update the value of the subscriber attribute.This function is called from the manager, register this function in the constructor.
+            var text = localizationService.GetLocalizationString(kind);
             if (propertyInfo != null)
             {
-                propertyInfo.SetValue(element, localizationService.GetLocalizationString(kind));
+                propertyInfo.SetValue(element, text);
             }
             else
             {
-                (element as DependencyObject).SetValue(dependencyProperty, localizationService.GetLocalizationString(kind));
+                (element as DependencyObject).SetValue(dependencyProperty, text);
             }
         }
 
