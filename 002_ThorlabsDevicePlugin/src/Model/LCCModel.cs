@@ -18,7 +18,7 @@ namespace Thorlabs.Device.Plugin.Model
         public bool ZoomChange = false;
 
         private bool _isEnableOutput = false;
-        private bool _isExitInput = false;
+        private bool _isExternalInput = false;
         private LCCOutputMode _lccMode = LCCOutputMode.Modulation;
 
         public LCCModel(LCCDataService dataService)
@@ -41,10 +41,10 @@ namespace Thorlabs.Device.Plugin.Model
             _freq = _dataService.GetFrequency();
             OnPropertyChanged(nameof(Freq));
 
-            _isExitInput = _dataService.GetExternalEnable() == 0 ? false : true;
-            OnPropertyChanged(nameof(IsExitInput));
+            _isExternalInput = _dataService.GetExternalEnable() != 0;
+            OnPropertyChanged(nameof(IsExternalInput));
 
-            _isEnableOutput = (_dataService.GetOutputEnable() == 0 ? false : true);
+            _isEnableOutput = _dataService.GetOutputEnable() != 0;
             OnPropertyChanged(nameof(IsEnableOutput));
         }
 
@@ -59,12 +59,12 @@ namespace Thorlabs.Device.Plugin.Model
             {
                 // The value is rounded to 3 decimals before comparing. For example, 5.0004 rounds
                 // to 5.0, matches a current 5.0, and sends nothing.
-                double vv = Math.Round(value, 3);
+                double rounded = Math.Round(value, 3);
                 
-                if (Math.Abs(_v1 - vv) > 0.0001)
+                if (Math.Abs(_v1 - rounded) > 0.0001)
                 {
-                    _dataService.SetVoltage1(vv);
-                    SetProperty(ref _v1, vv);
+                    _dataService.SetVoltage1(rounded);
+                    SetProperty(ref _v1, rounded);
                 }
             }
         }
@@ -77,12 +77,12 @@ namespace Thorlabs.Device.Plugin.Model
             }
             set
             {
-                double vv = Math.Round(value, 3);
+                double rounded = Math.Round(value, 3);
                 
-                if (Math.Abs(_v2 - vv) > 0.0001)
+                if (Math.Abs(_v2 - rounded) > 0.0001)
                 {
-                    _dataService.SetVoltage2(vv);
-                    SetProperty(ref _v2, vv);
+                    _dataService.SetVoltage2(rounded);
+                    SetProperty(ref _v2, rounded);
                 }
             }
         }
@@ -116,12 +116,11 @@ namespace Thorlabs.Device.Plugin.Model
             {
                 if (_isEnableOutput != value)
                 {
-                    int en = value ? 1 : 0;
-                    _dataService.SetOutputEnable((OutputEnable)en);
+                    _dataService.SetOutputEnable(value ? OutputEnable.Enabled : OutputEnable.Disabled);
                     SetProperty(ref _isEnableOutput, value);
                     // When output turns on, the current mode is sent again so the device matches
                     // LCCMode.
-                    if (_isEnableOutput == true)
+                    if (_isEnableOutput)
                     {
                         _dataService.SetOutputMode(_lccMode);
                     }
@@ -129,19 +128,18 @@ namespace Thorlabs.Device.Plugin.Model
             }
         }
 
-        public bool IsExitInput
+        public bool IsExternalInput
         {
             get
             {
-                return _isExitInput;
+                return _isExternalInput;
             }
             set
             {
-                if (_isExitInput != value)
+                if (_isExternalInput != value)
                 {
-                    int en = value ? 1 : 0;
-                    _dataService.SetExternalEnable((ExternalEnable)en);
-                    SetProperty(ref _isExitInput, value);
+                    _dataService.SetExternalEnable(value ? ExternalEnable.External : ExternalEnable.Internal);
+                    SetProperty(ref _isExternalInput, value);
                     OnPropertyChanged(nameof(IsFreqShow));
                 }
             }
@@ -154,7 +152,7 @@ namespace Thorlabs.Device.Plugin.Model
             // input raise this name too.
             get
             {
-                return _lccMode == LCCOutputMode.Modulation && !_isExitInput;
+                return _lccMode == LCCOutputMode.Modulation && !_isExternalInput;
             }
         }
 
@@ -213,8 +211,8 @@ namespace Thorlabs.Device.Plugin.Model
             var v1 = _dataService.GetVoltage1();
             var v2 = _dataService.GetVoltage2();
             var freq = _dataService.GetFrequency();
-            var exitInput = _dataService.GetExternalEnable() == 0 ? false : true;
-            var enableOutput = _dataService.GetOutputEnable() == 0 ? false : true;
+            var externalInput = _dataService.GetExternalEnable() != 0;
+            var enableOutput = _dataService.GetOutputEnable() != 0;
             var mode = _dataService.GetOutputMode();
 
             double newV1 = Math.Round(v1, 3);
@@ -224,10 +222,10 @@ namespace Thorlabs.Device.Plugin.Model
                 OnPropertyChanged(nameof(V1));
             }
 
-            newV1 = Math.Round(v2, 3);
-            if (Math.Abs(_v2 - newV1) > 0.0001)
+            double newV2 = Math.Round(v2, 3);
+            if (Math.Abs(_v2 - newV2) > 0.0001)
             {
-                _v2 = newV1;
+                _v2 = newV2;
                 OnPropertyChanged(nameof(V2));
             }
 
@@ -255,10 +253,10 @@ namespace Thorlabs.Device.Plugin.Model
                     break;
             }
 
-            if (exitInput != _isExitInput)
+            if (externalInput != _isExternalInput)
             {
-                _isExitInput = exitInput;
-                OnPropertyChanged(nameof(IsExitInput));
+                _isExternalInput = externalInput;
+                OnPropertyChanged(nameof(IsExternalInput));
                 OnPropertyChanged(nameof(IsFreqShow));
             }
 

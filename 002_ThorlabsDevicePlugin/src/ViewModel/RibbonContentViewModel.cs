@@ -119,8 +119,9 @@ namespace Thorlabs.Device.Plugin.ViewModel
                 // XmlConvert.ToBoolean accepts only "true", "false", "1" and "0".
                 xAttr.Value = _lccDevice.IsEnableOutput.ToString();
                 xDeviceEle.Attributes.Append(xAttr);
+                // The attribute keeps the name that saved files already carry.
                 xAttr = xmlDoc.CreateAttribute("IsExitInput");
-                xAttr.Value = _lccDevice.IsExitInput.ToString();
+                xAttr.Value = _lccDevice.IsExternalInput.ToString();
                 xDeviceEle.Attributes.Append(xAttr);
 
 
@@ -206,7 +207,7 @@ namespace Thorlabs.Device.Plugin.ViewModel
                     // Output was forced off above; the file's value is applied here and can turn
                     // it back on.
                     _lccDevice.IsEnableOutput = System.Xml.XmlConvert.ToBoolean(xnode.Attributes["IsEnableOutput"].Value.ToLower());
-                    _lccDevice.IsExitInput = System.Xml.XmlConvert.ToBoolean(xnode.Attributes["IsExitInput"].Value.ToLower());
+                    _lccDevice.IsExternalInput = System.Xml.XmlConvert.ToBoolean(xnode.Attributes["IsExitInput"].Value.ToLower());
 
                     //Load Sequence configuration.
                     System.Xml.XmlNode xSeqNode = xmlDoc.SelectSingleNode("LCC/Sequence");
