@@ -17,7 +17,7 @@ namespace Thorlabs.Device.Plugin.Common
     }
 
     /// <summary>
-    /// Start compares these values against the byte returned by GetOutputEnable, so the numbers
+    /// Start compares these values against the number returned by GetOutputEnable, so the numbers
     /// must match the device.
     /// </summary>
     public enum OutputEnable

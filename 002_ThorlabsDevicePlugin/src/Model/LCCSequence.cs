@@ -107,7 +107,7 @@ namespace Thorlabs.Device.Plugin.Model
             }
         }
 
-        public bool Zoomchange = false;
+        public bool ZoomChange = false;
         private uint _intervals = 10;
         public uint Intervals
         {
@@ -165,7 +165,7 @@ namespace Thorlabs.Device.Plugin.Model
             }
         }
 
-        private Task _softSequeceTask = null;
+        private Task _softSequenceTask = null;
 
         public LCCSequence(LCCDataService dataService)
         {
@@ -290,9 +290,9 @@ namespace Thorlabs.Device.Plugin.Model
 
                 // Max over bools is true when any step is shorter than 50 ms. This needs a
                 // non-empty list, which Start ensures.
-                bool isMinT = Items.Max(i => i.Duration < 50);
+                bool hasShortStep = Items.Max(i => i.Duration < 50);
                 //确保软件延时50ms内不抖动 
-                Stopwatch wethSW = Stopwatch.StartNew();
+                Stopwatch jitterStopwatch = Stopwatch.StartNew();
                 Task write = Task.CompletedTask;
                 // With CycleNumber 0 the body never runs, in either mode.
                 while (count < CycleNumber)
@@ -325,14 +325,14 @@ namespace Thorlabs.Device.Plugin.Model
                             _dataService.SetVoltage1(item.Voltage);
                             SelectedItem = item;
 
-                            if (isMinT)
+                            if (hasShortStep)
                             {
-                                wethSW.Stop();
-                                if (wethSW.ElapsedMilliseconds > 50)
+                                jitterStopwatch.Stop();
+                                if (jitterStopwatch.ElapsedMilliseconds > 50)
                                 {
-                                    wethSW.Reset();
+                                    jitterStopwatch.Reset();
                                 }
-                                wethSW.Start();
+                                jitterStopwatch.Start();
                             }
                         });
 
@@ -350,19 +350,19 @@ namespace Thorlabs.Device.Plugin.Model
                             // Monitor.Wait rejects timeouts above int.MaxValue ms, so longer
                             // durations wait twice. For example, 4000000000 ms waits 2147483647
                             // and then 1852516353.
-                            if (item.Duration <= 2147483647)
+                            if (item.Duration <= int.MaxValue)
                             {
                                 Monitor.Wait(_lockObject, TimeSpan.FromMilliseconds(item.Duration));
                             }
                             else
                             {
-                                uint del = item.Duration - 2147483647;
-                                Monitor.Wait(_lockObject, TimeSpan.FromMilliseconds(2147483647));
+                                uint remaining = item.Duration - int.MaxValue;
+                                Monitor.Wait(_lockObject, TimeSpan.FromMilliseconds(int.MaxValue));
                                 if (ct.IsCancellationRequested)
                                 {
                                     return;
                                 }
-                                Monitor.Wait(_lockObject, TimeSpan.FromMilliseconds(del));
+                                Monitor.Wait(_lockObject, TimeSpan.FromMilliseconds(remaining));
                             }
                             // A Pulse from Stop lands here; the highlight is cleared before
                             // leaving.
@@ -404,7 +404,7 @@ namespace Thorlabs.Device.Plugin.Model
 
             // Set before the task starts, so a second Start call returns at the check above.
             IsStopped = false;
-            if(_dataService.GetOutputEnable() == (byte)OutputEnable.Disabled)
+            if(_dataService.GetOutputEnable() == (int)OutputEnable.Disabled)
             {
                 _dataService.SetOutputEnable(OutputEnable.Enabled);
             }
@@ -417,10 +417,10 @@ namespace Thorlabs.Device.Plugin.Model
             _tokenSource = tokenSource;
 
             // Passing the token means the task never runs if it is cancelled before it starts.
-            _softSequeceTask = new Task(() => { SequenceTask(ct); }, ct);
-            _softSequeceTask.Start();
+            _softSequenceTask = new Task(() => { SequenceTask(ct); }, ct);
+            _softSequenceTask.Start();
 
-            await _softSequeceTask;
+            await _softSequenceTask;
 
             // After a normal end, SequenceTask has already set IsStopped, so this call returns at
             // its first check.
@@ -537,7 +537,7 @@ namespace Thorlabs.Device.Plugin.Model
         /// </summary>
         public void UpdateAddDeleteStatus()
         {
-            Zoomchange = true;
+            ZoomChange = true;
             OnPropertyChanged("IsNotMaxSteps");
             OnPropertyChanged("IsNotMinSteps");
         }
