@@ -47,7 +47,7 @@ namespace Thorlabs.Device.Plugin.ViewModel
         /// value and the chart draws vertical edges. Four points make one square-wave period of 0.5
         /// x units.
         /// </summary>
-        private const double DEFAUL_RATE = 0.25;
+        private const double DEFAULT_RATE = 0.25;
 
         private PoolingService poolingService;
         private Timer updateChartTimer;
@@ -58,11 +58,11 @@ namespace Thorlabs.Device.Plugin.ViewModel
         /// Set whenever the plotted data changes. The next poll zooms the chart to fit and then
         /// clears it.
         /// </summary>
-        private bool flag;
+        private bool zoomChange;
 
         private readonly IViewportManager _viewportManager = new DefaultViewportManager();
 
-        private IDataSeries<double, double> _dataSeries1;
+        private IDataSeries<double, double> _dataSeries;
 
         private bool _isDisconnecting;
         private object _timerLock = new object();
@@ -109,10 +109,10 @@ namespace Thorlabs.Device.Plugin.ViewModel
                     // started.
                     if (value == LCCSoftwareMode.Sequence)
                     {
-                        _dataSeries1.Clear();
+                        _dataSeries.Clear();
                     }
 
-                    flag = true;
+                    zoomChange = true;
                     SetProperty(ref _modeSelectedIndex, value);
                     // Both flags derive from ModeSelectedIndex and are raised by hand.
                     OnPropertyChanged(nameof(IsNormalMode));
@@ -145,10 +145,10 @@ namespace Thorlabs.Device.Plugin.ViewModel
 
         public IDataSeries<double, double> DataSeries
         {
-            get => _dataSeries1;
+            get => _dataSeries;
             set
             {
-                _dataSeries1 = value;
+                _dataSeries = value;
                 OnPropertyChanged(nameof(DataSeries));
             }
         }
@@ -179,26 +179,26 @@ namespace Thorlabs.Device.Plugin.ViewModel
             _lccDevice = new LCCModel(_dataService);
             _lccSequence = new LCCSequence(_dataService);
 
-            AddItemCommand = new DelegateCommand(AddItemCommandExcute);
-            RemoveItemCommand = new DelegateCommand(RemoveItemCommandExcute);
-            ClearItemCommand = new DelegateCommand(ClearItemCommandExcute);
-            StartSeqCommand = new DelegateCommand(StartSeqCommandExcute);
-            StopSeqCommand = new DelegateCommand(StopSeqCommandExcute);
-            SettingsCommand = new DelegateCommand(SettingsCommandExcute);
+            AddItemCommand = new DelegateCommand(AddItemCommandExecute);
+            RemoveItemCommand = new DelegateCommand(RemoveItemCommandExecute);
+            ClearItemCommand = new DelegateCommand(ClearItemCommandExecute);
+            StartSeqCommand = new DelegateCommand(StartSeqCommandExecute);
+            StopSeqCommand = new DelegateCommand(StopSeqCommandExecute);
+            SettingsCommand = new DelegateCommand(SettingsCommandExecute);
 
             updateChartTimer = new Timer();
 
             //Line Chart
-            _dataSeries1 = new XyDataSeries<double, double>() { FifoCapacity = MaxPointCount };
+            _dataSeries = new XyDataSeries<double, double>() { FifoCapacity = MaxPointCount };
 
             // Forces a zoom-to-fit on the first poll.
-            flag = true;
+            zoomChange = true;
         }
         /// <summary>
         /// Poll handler, subscribed in Connect. It reads the device status, then on the UI
         /// dispatcher redraws Normal-mode data and rescales when needed.
         /// </summary>
-        private void PoolingExecuteEvent(object sender, PoolingExecuteEventArgs e)
+        private void OnPoolingExecute(object sender, PoolingExecuteEventArgs e)
         {
             // Once Disconnect has begun, late callbacks only stop the chart timer.
             if (_isDisconnecting) 
@@ -239,14 +239,14 @@ namespace Thorlabs.Device.Plugin.ViewModel
                         // Zoom-to-fit runs once per change, and both triggers are reset after it.
                         // The nested Invoke runs inline because it is already on the dispatcher
                         // thread.
-                        if (_lccDevice.ZoomChange || flag)
+                        if (_lccDevice.ZoomChange || zoomChange)
                         {
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 DataSeries.InvalidateParentSurface(RangeMode.ZoomToFit);
                             });
                             _lccDevice.ZoomChange = false;
-                            flag = false;
+                            zoomChange = false;
                         }
 
                         Debug.WriteLine("Timer end");
@@ -289,7 +289,7 @@ namespace Thorlabs.Device.Plugin.ViewModel
                     
                     // start polling service, which read status from device once a time and update status
                     poolingService = new PoolingService();
-                    poolingService.PoolingExecuteEvent += new PoolingExecuteEventHandler(PoolingExecuteEvent);
+                    poolingService.PoolingExecuteEvent += OnPoolingExecute;
                     poolingService.StartPooling();
 
                     serialNumber = id;
@@ -298,9 +298,9 @@ namespace Thorlabs.Device.Plugin.ViewModel
                     _isDisconnecting = false;
                     
                     ModeSelectedIndex = LCCSoftwareMode.Normal;
-                    // The setter sets flag only on a real change, so it is set here too. This
-                    // forces a zoom even when the mode was already Normal.
-                    flag = true;
+                    // The setter sets zoomChange only on a real change, so it is set here too.
+                    // This forces a zoom even when the mode was already Normal.
+                    zoomChange = true;
 
                     IUnityContainer pluginContainer = ServiceLocator.Current.GetInstance<IUnityContainer>();
 
@@ -337,9 +337,9 @@ namespace Thorlabs.Device.Plugin.ViewModel
                 if (poolingService != null)
                 {
                     // Unsubscribes before stopping so no callback starts on a disposed service. A
-                    // new delegate for the same method and target removes the original. Nulling
-                    // the field makes a second call skip this block.
-                    poolingService.PoolingExecuteEvent -= new PoolingExecuteEventHandler(this.PoolingExecuteEvent);
+                    // delegate for the same method and target removes the original. Nulling the
+                    // field makes a second call skip this block.
+                    poolingService.PoolingExecuteEvent -= OnPoolingExecute;
                     poolingService.StopPooling();
                     poolingService.Dispose();
                     poolingService = null;
@@ -403,28 +403,28 @@ namespace Thorlabs.Device.Plugin.ViewModel
         }
 
 
-        private void AddItemCommandExcute()
+        private void AddItemCommandExecute()
         {
             _lccSequence.Add();
         }
 
-        private void RemoveItemCommandExcute()
+        private void RemoveItemCommandExecute()
         {
             _lccSequence.Remove();
         }
-        private void ClearItemCommandExcute()
+        private void ClearItemCommandExecute()
         {
             _lccSequence.Clean();
         }
 
-        async Task AStartSeq()
+        async Task StartSeqAsync()
         {
             await _lccSequence.Start();
         }
         /// <summary>
         /// This handler is async void and nothing awaits it, so its exceptions must be caught here.
         /// </summary>
-        private async void StartSeqCommandExcute()
+        private async void StartSeqCommandExecute()
         {
             try
             {
@@ -433,10 +433,10 @@ namespace Thorlabs.Device.Plugin.ViewModel
 
                 // The whole sequence is plotted before it starts.
                 GetSeqData();
-                flag = true;
+                zoomChange = true;
 
 
-                await AStartSeq();
+                await StartSeqAsync();
                 
             }
             catch (Exception ex)
@@ -457,7 +457,7 @@ namespace Thorlabs.Device.Plugin.ViewModel
         /// The dialog opens with the last accepted values. Only OK sends them to the sequence and
         /// keeps them.
         /// </summary>
-        private void SettingsCommandExcute()
+        private void SettingsCommandExecute()
         {
             setting = new SequenceSetting()
             {
@@ -470,8 +470,7 @@ namespace Thorlabs.Device.Plugin.ViewModel
             };
 
             setting.ShowDialog();
-            bool? result = setting.DialogResult;
-            if (result == true)
+            if (setting.DialogResult == true)
             {
 
                 // The cast drops any fractional part of Duration.
@@ -499,7 +498,7 @@ namespace Thorlabs.Device.Plugin.ViewModel
             }
         }
 
-        private void StopSeqCommandExcute()
+        private void StopSeqCommandExecute()
         {
            
 
@@ -519,11 +518,11 @@ namespace Thorlabs.Device.Plugin.ViewModel
             if (waveItems.Count > 0)
             { 
                 int totalCount = 0;
-                for (int seqItem = 0; seqItem < waveItems.Count; seqItem++)
+                for (int itemIndex = 0; itemIndex < waveItems.Count; itemIndex++)
                 {
-                    totalCount += ((int)waveItems[seqItem].Duration) * 8;
+                    totalCount += ((int)waveItems[itemIndex].Duration) * 8;
                 }
-                _dataSeries1.FifoCapacity = totalCount;
+                _dataSeries.FifoCapacity = totalCount;
             }
         }
 
@@ -536,26 +535,26 @@ namespace Thorlabs.Device.Plugin.ViewModel
             //If LCCsequence is empty, always clean the data.
             if (_lccSequence.Items.Count == 0)
             {
-                _dataSeries1.Clear();
+                _dataSeries.Clear();
                 return;
             }
 
             _time = 0;
-            _dataSeries1.Clear();
+            _dataSeries.Clear();
 
             UpdateFifoCapacityForSequence(_lccSequence.Items);
 
-            for ( var seqItem = 0; seqItem<_lccSequence.Items.Count; seqItem++)
+            for ( var itemIndex = 0; itemIndex<_lccSequence.Items.Count; itemIndex++)
             {
                 // Totals = Duration*2(ms)/0.25(ms/point)
-                float instanceNum = _lccSequence.Items[seqItem].Duration * 8;
-                double tempV = _lccSequence.Items[seqItem].Voltage;
+                float instanceNum = _lccSequence.Items[itemIndex].Duration * 8;
+                double tempV = _lccSequence.Items[itemIndex].Voltage;
 
                 for (int i = 0; i < instanceNum; i++)
                 {
                     if (i % 2 == 1)
                     {
-                        _time += DEFAUL_RATE;
+                        _time += DEFAULT_RATE;
                     }
 
                     double voltage;
@@ -568,11 +567,11 @@ namespace Thorlabs.Device.Plugin.ViewModel
                     {
                         voltage = (tempV);
                     }
-                    _dataSeries1.Append(_time, voltage);
+                    _dataSeries.Append(_time, voltage);
                 }
             }
 
-            flag = true;
+            zoomChange = true;
         }
 
         /// <summary>
@@ -581,9 +580,9 @@ namespace Thorlabs.Device.Plugin.ViewModel
         public void GetNormalData()
         {
             _time = 0;
-            _dataSeries1.Clear();
+            _dataSeries.Clear();
             // Sequence mode may have resized the FIFO, so the default capacity is restored.
-            _dataSeries1.FifoCapacity = MaxPointCount;
+            _dataSeries.FifoCapacity = MaxPointCount;
             if (_lccDevice.IsModulation)
             {
                 //The method can only be used in modulation mode
@@ -599,7 +598,7 @@ namespace Thorlabs.Device.Plugin.ViewModel
                         //Delay
                         if (i % 2 == 1)
                         {
-                            _time += DEFAUL_RATE;
+                            _time += DEFAULT_RATE;
                         }
 
                         double voltage;
@@ -631,7 +630,7 @@ namespace Thorlabs.Device.Plugin.ViewModel
                             }
                         }
 
-                        _dataSeries1.Append(_time, voltage);
+                        _dataSeries.Append(_time, voltage);
                     }
                 }
             }
@@ -654,7 +653,7 @@ namespace Thorlabs.Device.Plugin.ViewModel
                     //Delay
                     if (i % 2 == 1)
                     {
-                        _time += DEFAUL_RATE;
+                        _time += DEFAULT_RATE;
                     }
 
                     double voltage;
@@ -666,7 +665,7 @@ namespace Thorlabs.Device.Plugin.ViewModel
                     {
                         voltage = (tempV);
                     }
-                    _dataSeries1.Append(_time, voltage);
+                    _dataSeries.Append(_time, voltage);
                 }
             }
         }
