@@ -32,16 +32,16 @@ namespace Thorlabs.Device.Plugin
             PluginExtension.Init(isStandAlone);
             // Resolved after Init, which in hosted mode runs the bootstrapper that provides
             // ServiceLocator.Current.
-            IUnityContainer container = (ServiceLocator.Current.GetInstance<IUnityContainer>());
-            var _dataModel = new LCCDataService();
+            IUnityContainer container = ServiceLocator.Current.GetInstance<IUnityContainer>();
+            var dataService = new LCCDataService();
             // Registered as an instance, so anything resolving LCCDataService from this container
             // gets the same object the SDK uses.
-            container.RegisterInstance<LCCDataService>(_dataModel);
+            container.RegisterInstance<LCCDataService>(dataService);
             // The UI must exist before the controller, because the controller's constructor reads
             // the UI's main view.
             this.ui = new LCCPluginUI();
             this.controller = new LCCPluginController(this.ui);
-            this.sdk = new LCCSDK(_dataModel);
+            this.sdk = new LCCSDK(dataService);
         }
 
 

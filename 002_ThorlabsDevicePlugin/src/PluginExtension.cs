@@ -38,13 +38,13 @@ namespace Thorlabs.Device.Plugin
     {
       if (isStandAlone)
       {
-        unityContainer = (ServiceLocator.Current.GetInstance<IUnityContainer>());
+        unityContainer = ServiceLocator.Current.GetInstance<IUnityContainer>();
       }
       else
       {
         PluginBootstrapper bootstrapper = new PluginBootstrapper();
         bootstrapper.Run();
-        unityContainer = (ServiceLocator.Current.GetInstance<IUnityContainer>());
+        unityContainer = ServiceLocator.Current.GetInstance<IUnityContainer>();
         AppearanceConfiguration.SetRibbonAppearance(true);
         AppearanceConfiguration.SetShowHideMenu(false);
       }
@@ -145,12 +145,12 @@ namespace Thorlabs.Device.Plugin
       };
       Application.Current.Resources.MergedDictionaries.Add(newComponentRes);
 
-      var themeResourcesFontsSource = string.Format(@"/Telerik.Windows.Controls;component/Themes/FontResources.xaml");
+      var themeResourcesFontsSource = @"/Telerik.Windows.Controls;component/Themes/FontResources.xaml";
       var themeResourcesFontsRes = new ResourceDictionary { Source = new Uri(themeResourcesFontsSource, UriKind.RelativeOrAbsolute) };
       Application.Current.Resources.MergedDictionaries.Add(themeResourcesFontsRes);
 
       //add Scichart Style
-      var sciSource = string.Format(@"/Thorlabs.Device.Plugin;component/Styles/SciDarkStyle.xaml");
+      var sciSource = @"/Thorlabs.Device.Plugin;component/Styles/SciDarkStyle.xaml";
       var sciRes = new ResourceDictionary
       {
         Source = new Uri(sciSource, UriKind.RelativeOrAbsolute)
@@ -198,7 +198,7 @@ namespace Thorlabs.Device.Plugin
       MaterialPalette.Palette.FontSizeS = 10;
       MaterialPalette.Palette.FontSize = 12;
       MaterialPalette.Palette.FontSizeL = 14;
-      MaterialPalette.Palette.FontFamily = new FontFamily("Segoe UI");
+      MaterialPalette.Palette.FontFamily = font;
     }
   }
 }

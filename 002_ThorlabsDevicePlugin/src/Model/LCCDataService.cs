@@ -282,7 +282,7 @@ namespace Thorlabs.Device.Plugin.Model
         /// <summary>
         /// Lists every public method of t that carries ExportAction, in the order GetMethods
         /// returns them, as indented JSON. Every parameter of such a method needs a
-        /// ParameterAttribute, because attri2 is read without a null check.
+        /// ParameterAttribute, because it is read without a null check.
         /// </summary>
         public static string GetActions(Type t)
         {
@@ -291,32 +291,32 @@ namespace Thorlabs.Device.Plugin.Model
             MethodInfo[] methods = t.GetMethods();
             foreach (MethodInfo m in methods)// 获取所有的方法
             {
-                ExportActionAttribute attri = (ExportActionAttribute)Attribute.GetCustomAttribute(m, typeof(ExportActionAttribute));
-                if (attri == null)
+                ExportActionAttribute exportAttribute = (ExportActionAttribute)Attribute.GetCustomAttribute(m, typeof(ExportActionAttribute));
+                if (exportAttribute == null)
                     continue;
                 DeviceAction deviceAction = new DeviceAction();
                 deviceAction.Name = m.Name;
                 deviceAction.ReturnType = ConvertToBaseType(m.ReturnType);
-                deviceAction.Unit = attri.Unit;
+                deviceAction.Unit = exportAttribute.Unit;
                 deviceAction.Parameters = new List<ActionParameter>();
                 ParameterInfo[] parameters = m.GetParameters();
                 foreach (var p in parameters)
                 {
-                    ParameterAttribute attri2 = (ParameterAttribute)Attribute.GetCustomAttribute(p, typeof(ParameterAttribute));
+                    ParameterAttribute parameterAttribute = (ParameterAttribute)Attribute.GetCustomAttribute(p, typeof(ParameterAttribute));
 
                     ActionParameter ap = new ActionParameter();
                     // An empty attribute Name falls back to the C# parameter name.
-                    if (String.IsNullOrEmpty(attri2.Name))
+                    if (String.IsNullOrEmpty(parameterAttribute.Name))
                     {
                         ap.Name = p.Name;
                     }
                     else
                     {
-                        ap.Name = attri2.Name;
+                        ap.Name = parameterAttribute.Name;
                     }
-                    ap.Max = attri2.Max;
-                    ap.Min = attri2.Min;
-                    ap.Unit = attri2.Unit;
+                    ap.Max = parameterAttribute.Max;
+                    ap.Min = parameterAttribute.Min;
+                    ap.Unit = parameterAttribute.Unit;
                     ap.ParamType = ConvertToBaseType(p.ParameterType);
                     if (ap.ParamType == BaseType.Enum)
                     {
@@ -337,8 +337,7 @@ namespace Thorlabs.Device.Plugin.Model
                 listSupportedActions.Add(deviceAction);
             }
             // 将action 信息 转换为json格式
-            string actionJson = Newtonsoft.Json.JsonConvert.SerializeObject(listSupportedActions, Newtonsoft.Json.Formatting.Indented);
-            return actionJson;
+            return Newtonsoft.Json.JsonConvert.SerializeObject(listSupportedActions, Newtonsoft.Json.Formatting.Indented);
         }
 
         internal void SetChannelEnable(int v)

@@ -27,15 +27,15 @@ namespace Thorlabs.Device.Plugin.Model
             }
             set
             {
-                float nv = (float)Math.Round(value, 3);
+                float rounded = (float)Math.Round(value, 3);
                 // Values outside 0 to 25 after rounding are ignored and the old value is kept. For
                 // example, 25.0004 rounds to 25.0 and is accepted.
-                if (_voltage != nv && nv >= 0.0f && nv <= 25.0f)
+                if (_voltage != rounded && rounded >= 0.0f && rounded <= 25.0f)
                 {
-                    SetProperty(ref _voltage, nv);
+                    SetProperty(ref _voltage, rounded);
                     if (Updated != null)
                     {
-                        Updated(Index, nv);
+                        Updated(Index, rounded);
                     }
                 }
             }
