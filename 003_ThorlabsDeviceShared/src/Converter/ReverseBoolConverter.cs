@@ -4,7 +4,7 @@ using System.Windows.Data;
 
 namespace Thorlabs.Device.Shared.Converter
 {
-    public class ReverseBoolConverter : System.Windows.Data.IValueConverter
+    public class ReverseBoolConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -31,8 +31,8 @@ namespace Thorlabs.Device.Shared.Helper
                         // Frame 0 is GetLog and frame 1 is the public Info/Warn/etc. wrapper, so
                         // frame 2 is their caller, and the logger takes that first caller's type
                         // name.
-                        var stackFrame = new StackTrace(true).GetFrame(2).GetMethod().DeclaringType;
-                        _log = LogManager.GetLogger(stackFrame);
+                        var callerType = new StackTrace(true).GetFrame(2).GetMethod().DeclaringType;
+                        _log = LogManager.GetLogger(callerType);
                         // Configures the default file appender only when Init was not called
                         // explicitly beforehand.
                         if (!_hasInit)
@@ -88,7 +88,7 @@ namespace Thorlabs.Device.Shared.Helper
     public static void Init(bool isConfigByXML = false)
         {
 
-            if (isConfigByXML==true)
+            if (isConfigByXML)
                 XmlConfigurator.Configure();
             else
                 LoadFileAppender();

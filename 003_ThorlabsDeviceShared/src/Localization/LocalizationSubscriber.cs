@@ -70,7 +70,7 @@ namespace Thorlabs.Device.Shared.Localization
     /// </summary>
     /// <typeparam name="TLocalizationKeyEnum"></typeparam>
     [MarkupExtensionReturnTypeAttribute(typeof(string))]
-    public class LocalizationExtensionTemplate<TLocalizationKeyEnum> : System.Windows.Markup.MarkupExtension
+    public class LocalizationExtensionTemplate<TLocalizationKeyEnum> : MarkupExtension
     {
         private ILocalizationService localizationService;
 
@@ -94,10 +94,10 @@ namespace Thorlabs.Device.Shared.Localization
         /// <returns>translation text</returns>
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
-            System.Windows.Markup.IProvideValueTarget provideValueTarget = null;//provides values for wpf dependency properties and markupextension markup extension classes
+            IProvideValueTarget provideValueTarget = null;//provides values for wpf dependency properties and markupextension markup extension classes
 
 
-            if ((provideValueTarget = serviceProvider.GetService(typeof(System.Windows.Markup.IProvideValueTarget)) as System.Windows.Markup.IProvideValueTarget) != null)
+            if ((provideValueTarget = serviceProvider.GetService(typeof(IProvideValueTarget)) as IProvideValueTarget) != null)
             {
                 var TargetObject = provideValueTarget.TargetObject;                             //get frameworkelement or convern datagridtextColumn object, the element you dragged.
                 var baseType = provideValueTarget.TargetObject.GetType();                      
