@@ -39,24 +39,24 @@ namespace Thorlabs.Device.Shell
             localizationManager.AddListener(LocalizationService.GetInstance());
             // An empty saved language is seeded from the current one and saved. The comparison
             // below then matches and no switch happens.
-            if (string.IsNullOrEmpty(Thorlabs.Device.Shell.Properties.Settings.Default.Language))
+            if (string.IsNullOrEmpty(Settings.Default.Language))
             {
-                Thorlabs.Device.Shell.Properties.Settings.Default.Language = localizationManager.CurrentLanguage;
-                Thorlabs.Device.Shell.Properties.Settings.Default.Save();
+                Settings.Default.Language = localizationManager.CurrentLanguage;
+                Settings.Default.Save();
             }
-            if (Thorlabs.Device.Shell.Properties.Settings.Default.Language != localizationManager.CurrentLanguage)
+            if (Settings.Default.Language != localizationManager.CurrentLanguage)
             {
                 // If the saved language cannot be set, the first available language is used and
                 // saved, so the same failure does not recur on the next start.
                 try
                 {
-                    localizationManager.SetLanguage(Thorlabs.Device.Shell.Properties.Settings.Default.Language);
+                    localizationManager.SetLanguage(Settings.Default.Language);
                 }
                 catch
                 {
                     localizationManager.SetLanguage(localizationManager.Languages[0]);
-                    Thorlabs.Device.Shell.Properties.Settings.Default.Language = localizationManager.CurrentLanguage;
-                    Thorlabs.Device.Shell.Properties.Settings.Default.Save();
+                    Settings.Default.Language = localizationManager.CurrentLanguage;
+                    Settings.Default.Save();
                 }
             }
             // Registered only after the language is settled, so later resolves get the configured
@@ -95,7 +95,7 @@ namespace Thorlabs.Device.Shell
             if (themeName == "Material")
             {
                 ApplicationTheme.SetMaterialFontFamily();
-                if (Properties.Settings.Default.ColorStyle == "Dark")
+                if (Settings.Default.ColorStyle == "Dark")
                 {
                     ApplicationTheme.SetMaterialColorStyle(MaterialColorStyle.Dark);
                 }
@@ -107,7 +107,7 @@ namespace Thorlabs.Device.Shell
             else if(themeName == "Fluent")
             {
                 ApplicationTheme.SetFluentFontFamily();
-                if (Properties.Settings.Default.ColorStyle == "Dark")
+                if (Settings.Default.ColorStyle == "Dark")
                 {
                     ApplicationTheme.SetFluentColorStyle(FluentColorStyle.Dark);
                 }

@@ -68,11 +68,11 @@ namespace Thorlabs.Device.Shell.View
             {
                 if (device != null)
                 {
-                    string hardware_version;
+                    string hardwareVersion;
                     // The query result is used as returned, giving a header in the form "<name> -
                     // <serial>  HW <version>".
-                    device.Plugin.GetDeviceSDK().InvokeQueryAction("GetHardwareVersion", out hardware_version);
-                    this.Header = $"{ThorlabsProduct.ProductShortDisplayName} - {device.SerialNumber}  HW {hardware_version}";
+                    device.Plugin.GetDeviceSDK().InvokeQueryAction("GetHardwareVersion", out hardwareVersion);
+                    this.Header = $"{ThorlabsProduct.ProductShortDisplayName} - {device.SerialNumber}  HW {hardwareVersion}";
                 }
                 else
                 {

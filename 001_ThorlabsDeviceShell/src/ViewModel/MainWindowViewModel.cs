@@ -222,13 +222,13 @@ namespace Thorlabs.Device.Shell.ViewModel
                     else
                     {
                         // Display a dialog for user to select which device should be connected
-                        var instrument = new SelectDeviceWindow() { Owner = System.Windows.Application.Current.MainWindow };
-                        var dialogResult = instrument.ShowDialog();
+                        var selectDeviceWindow = new SelectDeviceWindow() { Owner = System.Windows.Application.Current.MainWindow };
+                        var dialogResult = selectDeviceWindow.ShowDialog();
                         // ShowDialog returns a nullable bool, and both null and false mean nothing
                         // changes.
-                        if (dialogResult != null && dialogResult.Value == true)
+                        if (dialogResult == true)
                         {
-                            _serialNumber = instrument.SerialNumber;
+                            _serialNumber = selectDeviceWindow.SerialNumber;
                             // A failed connection leaves IsConnected false, so the button keeps
                             // offering Connect.
                             IsConnected = commonServices.ConnectDevice(_serialNumber, true);
@@ -238,8 +238,8 @@ namespace Thorlabs.Device.Shell.ViewModel
             }
             else
             {
-                var instrument = new SelectDeviceWindow() { Owner = System.Windows.Application.Current.MainWindow };
-                instrument.ShowDialog();
+                var selectDeviceWindow = new SelectDeviceWindow() { Owner = System.Windows.Application.Current.MainWindow };
+                selectDeviceWindow.ShowDialog();
             }
         }
 
@@ -250,8 +250,8 @@ namespace Thorlabs.Device.Shell.ViewModel
 
         private void SWOptionsCommandExecute(StackPanel sp)
         {
-            var instrument = new OptionWindow() { Owner = System.Windows.Application.Current.MainWindow };
-            instrument.ShowDialog();
+            var optionWindow = new OptionWindow() { Owner = System.Windows.Application.Current.MainWindow };
+            optionWindow.ShowDialog();
 
             // The setting is read after the dialog closes, so the current value decides whether
             // icons are resized.
@@ -268,8 +268,8 @@ namespace Thorlabs.Device.Shell.ViewModel
 
         private void SWUpdateCommandExecute()
         {
-            var instrument = new UpdateWindow() { Owner = System.Windows.Application.Current.MainWindow };
-            instrument.ShowDialog();
+            var updateWindow = new UpdateWindow() { Owner = System.Windows.Application.Current.MainWindow };
+            updateWindow.ShowDialog();
         }
 
         private bool SWUpdateCommandCanExecute()
@@ -279,8 +279,8 @@ namespace Thorlabs.Device.Shell.ViewModel
 
         private void SupportCommandExecute()
         {
-            var instrument = new SupportWindow() { Owner = System.Windows.Application.Current.MainWindow };
-            instrument.ShowDialog();
+            var supportWindow = new SupportWindow() { Owner = System.Windows.Application.Current.MainWindow };
+            supportWindow.ShowDialog();
         }
 
         private bool SupportCommandCanExecute()
@@ -290,8 +290,8 @@ namespace Thorlabs.Device.Shell.ViewModel
 
         private void HelpCommandExecute()
         {
-            var instrument = new HelpWindow() { Owner = System.Windows.Application.Current.MainWindow };
-            instrument.ShowDialog();
+            var helpWindow = new HelpWindow() { Owner = System.Windows.Application.Current.MainWindow };
+            helpWindow.ShowDialog();
         }
 
         private bool HelpCommandCanExecute()

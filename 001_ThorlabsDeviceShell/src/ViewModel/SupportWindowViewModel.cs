@@ -62,8 +62,8 @@ namespace Thorlabs.Device.Shell.ViewModel
         {
             // The commands must exist before LoadDeviceInfo assigns LogMessage, because its setter
             // calls RaiseCanExecuteChanged on them.
-            CopyCommand = new DelegateCommand(new Action(CopyCommandExecute), new Func<bool>(CommandCanExecute));
-            SaveCommand = new DelegateCommand(new Action(SaveCommandExecute), new Func<bool>(CommandCanExecute));
+            CopyCommand = new DelegateCommand(CopyCommandExecute, CommandCanExecute);
+            SaveCommand = new DelegateCommand(SaveCommandExecute, CommandCanExecute);
             // The header is written first, and the log text is appended after it.
             LoadDeviceInfo();
             LoadLogContent();
@@ -71,11 +71,11 @@ namespace Thorlabs.Device.Shell.ViewModel
 
         private void LoadDeviceInfo()
         {
-            LCCDataService _dataServices = ServiceLocator.Current.GetInstance<LCCDataService>();
+            LCCDataService dataService = ServiceLocator.Current.GetInstance<LCCDataService>();
             try
             {
                 // A failed query still leaves the dialog usable, with "Unavailable" in the header.
-                HardwareVersion = _dataServices.GetHardwareVersion();
+                HardwareVersion = dataService.GetHardwareVersion();
             }
             catch
             {
@@ -83,7 +83,7 @@ namespace Thorlabs.Device.Shell.ViewModel
             }
 
             DeviceInfo = $"Product Name : {ThorlabsProduct.ProductShortDisplayName}\r\n";
-            DeviceInfo += $"Serial Number : {_dataServices.SerialNO}\r\n";
+            DeviceInfo += $"Serial Number : {dataService.SerialNO}\r\n";
             DeviceInfo += $"Hardware Version : {HardwareVersion}\r\n";
             DeviceInfo += $"Software Version : {ThorlabsProduct.Version}\r\n";
             // Separator line between the device summary and the log text.
